@@ -651,6 +651,7 @@ public class GameManager : MonoBehaviour
         eventData.Parameters.TryReadDic((byte) 2, out string nodeName);
         eventData.Parameters.TryReadDic((byte) 3, out Dictionary<byte, object> dic);
         Debug.LogFormat("will open graph {0},node {1}", graphType, nodeName);
+        Signal.Send(graphType, nodeName);
     }
 
 
@@ -658,5 +659,6 @@ public class GameManager : MonoBehaviour
     {
         response.Parameters.TryReadDic((byte) 1, out string graphType);
         response.Parameters.TryReadDic((byte) 2, out string nodeName);
+        Signal.Send(graphType, nodeName);
     }
 }

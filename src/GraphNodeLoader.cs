@@ -1,3 +1,4 @@
+using Doozy.Runtime.Signals;
 using Doozy.Runtime.UIManager;
 using Doozy.Runtime.UIManager.Components;
 using UnityEngine;
@@ -28,5 +29,6 @@ public class GraphNodeLoader : MonoBehaviour
 
     void OnButtonClick()
     {
+        Signal.Send(分类, 名字);
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DoozyRuntime.Doozy.Scripts.Boards.KylinBoard;
 using ExitGames.Client.Photon;
 using Doozy.Runtime.UIManager.Containers;
 using Hope.Common;

@@ -1,10 +1,9 @@
 using System.Collections;
 using Doozy.Runtime.Mody;
 using Doozy.Runtime.UIManager.Components;
-using Doozy.Runtime.UIManager.UIBehaviour;
+using static Doozy.Runtime.UIManager.UIBehaviour;
 using Hope.Common.Code;
 using Hope.Common.Protocol;
-using ModeGame.System.WindowSystem;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Events;
@@ -40,7 +39,7 @@ public class 读取配置 : MonoBehaviour
 
     IEnumerator LoadConfig()
     {
-        string url = "https://www.game-config.example/api/config/read?id=" + Id;
+        string url = JavaManager.ApiHost + "/api/config/read?id=" + Id;
         UnityWebRequest webRequest = UnityWebRequest.Get(url);
         yield return webRequest.SendWebRequest();
         // On a network or HTTP error nothing is shown.

@@ -4,7 +4,6 @@ using Doozy.Runtime.UIManager.Containers;
 using ExitGames.Client.Photon;
 using Peppermint.DataBinding;
 using Hope.Common.Code;
-using Hope.Common.Code.Invasion;
 using UnityEngine;
 
 /// <summary>

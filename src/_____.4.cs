@@ -4,7 +4,6 @@ using Doozy.Runtime.UIManager.Triggers.Events;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Hope.Common.Meta;
-using QCharacter;
 using UnityEngine;
 using System.Linq;
 using Peppermint.DataBinding;

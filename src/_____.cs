@@ -1,6 +1,6 @@
 using Doozy.Runtime.Mody;
 using Doozy.Runtime.UIManager.Components;
-using Doozy.Runtime.UIManager.UIBehaviour;
+using static Doozy.Runtime.UIManager.UIBehaviour;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

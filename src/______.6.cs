@@ -6,7 +6,6 @@ using ExitGames.Client.Photon;
 using Hope.Common.Meta;
 using Newtonsoft.Json.Linq;
 using Peppermint.DataBinding;
-using QCharacter;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Networking;

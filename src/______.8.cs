@@ -1,3 +1,4 @@
+using MongoDB.Bson;
 using System.Collections.Generic;
 using System.Linq;
 using Doozy.Runtime.UIManager.Containers;

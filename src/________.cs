@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices.WindowsRuntime;
-using DoozyRuntime.Doozy.Scripts.Boards.KylinBoard;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Photon.Pun;

@@ -6,7 +6,6 @@ using System.Reflection;
 
 
 using TMPro;
-using Doozy.Engine.UI;
 
 namespace Peppermint.DataBinding.Example
 {

@@ -33,16 +33,10 @@ public static class Commands
             property.SetValue(target, Convert.ChangeType(parts[1], property.PropertyType));
             return "";
         }
-        if (words.Length == 3)
+        if (words.Length >= 3)
         {
-            var list = (IList)Property(target, words[1]).GetValue(target);
-            target = list[int.Parse(words[2])];
-            return Print(target);
-        }
-        if (words.Length == 4)
-        {
-            var list = (IList)Property(target, words[1]).GetValue(target);
-            target = list[int.Parse(words[2])];
+            target = Rows(Property(target, words[1]).GetValue(target))[int.Parse(words[2])];
+            if (words.Length == 3) return Print(target);
         }
         var command = (ICommand)Property(target, words[words.Length - 1]).GetValue(target);
         if (command == null) throw new InvalidOperationException(words[words.Length - 1] + " 未绑定命令");
@@ -72,10 +66,11 @@ public static class Commands
         foreach (var property in Bound(type))
         {
             var value = property.GetValue(target);
-            if (value is IList list && !(value is Array))
+            if (value is IEnumerable && !(value is string) && !(value is Array))
             {
-                text.AppendLine($"{property.Name}: {list.Count} 行");
-                for (var i = 0; i < list.Count; i++) text.AppendLine($"  [{i}] {Row(list[i])}");
+                var rows = Rows(value);
+                text.AppendLine($"{property.Name}: {rows.Count} 行");
+                for (var i = 0; i < rows.Count; i++) text.AppendLine($"  [{i}] {Row(rows[i])}");
             }
             else
             {
@@ -83,6 +78,11 @@ public static class Commands
             }
         }
         return text.ToString();
+    }
+
+    private static System.Collections.Generic.List<object> Rows(object list)
+    {
+        return ((IEnumerable)list).Cast<object>().ToList();
     }
 
     private static string Row(object row)

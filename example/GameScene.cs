@@ -30,6 +30,17 @@ public class GameScene
     public readonly Dictionary<string, GameObject> Buttons = new Dictionary<string, GameObject>();
     private readonly Dictionary<object, GameObject> _bubbleRows = new Dictionary<object, GameObject>();
 
+    /// <summary>
+    /// The scene as the game starts it: built, its first frame run (every Start), then the login screen shown.
+    /// </summary>
+    public static GameScene Start()
+    {
+        var scene = Build();
+        Host.RunFrame(0);
+        scene.Views[nameof(游戏登录视图)].Show();
+        return scene;
+    }
+
     public static GameScene Build()
     {
         var scene = new GameScene();

@@ -13,9 +13,7 @@ public static class Program
         PlayerPrefs.FilePath = "example.prefs";
         Application.logMessageReceived += (message, stackTrace, type) => Console.WriteLine(message);
 
-        var scene = GameScene.Build();
-        Host.RunFrame(0);
-        scene.Views[nameof(游戏登录视图)].Show();
+        var scene = GameScene.Start();
 
         var lines = new BlockingCollection<string>();
         new Thread(() =>

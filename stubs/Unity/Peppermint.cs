@@ -19,13 +19,7 @@ namespace Peppermint.DataBinding
 
         protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = "")
         {
-            if (EqualityComparer<T>.Default.Equals(field, value))
-            {
-                return false;
-            }
-            field = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-            return true;
+            return Property.Set(this, PropertyChanged, ref field, value, propertyName);
         }
     }
 
@@ -38,12 +32,20 @@ namespace Peppermint.DataBinding
 
         protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = "")
         {
+            return Property.Set(this, PropertyChanged, ref field, value, propertyName);
+        }
+    }
+
+    internal static class Property
+    {
+        internal static bool Set<T>(object sender, PropertyChangedEventHandler changed, ref T field, T value, string propertyName)
+        {
             if (EqualityComparer<T>.Default.Equals(field, value))
             {
                 return false;
             }
             field = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            changed?.Invoke(sender, new PropertyChangedEventArgs(propertyName));
             return true;
         }
     }
@@ -58,19 +60,13 @@ namespace Peppermint.DataBinding
     public class DelegateCommand : ICommand
     {
         private readonly Action _execute;
-        private readonly Func<bool> _canExecute;
 
-        public DelegateCommand(Action execute) : this(execute, null)
-        {
-        }
-
-        public DelegateCommand(Action execute, Func<bool> canExecute)
+        public DelegateCommand(Action execute)
         {
             _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
         }
 
-        public bool CanExecute() => _canExecute == null || _canExecute();
+        public bool CanExecute() => true;
 
         public void Execute() => _execute();
     }

@@ -28,6 +28,8 @@ public class GameScene
     public readonly Dictionary<string, MonoBehaviour> ViewModels = new Dictionary<string, MonoBehaviour>();
     public readonly Dictionary<string, UIView> Views = new Dictionary<string, UIView>();
     public readonly Dictionary<string, GameObject> Buttons = new Dictionary<string, GameObject>();
+    public BattleManager BattleManager;
+    public ChannelSelector ChannelSelector;
     private readonly Dictionary<object, GameObject> _bubbleRows = new Dictionary<object, GameObject>();
 
     /// <summary>
@@ -51,9 +53,9 @@ public class GameScene
         gameManager.红色颜色 = Color.red;
         new GameObject("NetworkFactory").AddComponent<NetworkFactory>();
         new GameObject("JavaManager").AddComponent<JavaManager>();
-        var battleManager = new GameObject("BattleManager").AddComponent<BattleManager>();
-        battleManager.红方名字颜色 = Color.red;
-        battleManager.蓝方名字颜色 = Html("#3399ff");
+        scene.BattleManager = new GameObject("BattleManager").AddComponent<BattleManager>();
+        scene.BattleManager.红方名字颜色 = Color.red;
+        scene.BattleManager.蓝方名字颜色 = Html("#3399ff");
 
         var viewModelTypes = typeof(GameManager).Assembly.GetTypes().Where(t => !t.IsAbstract && IsViewModel(t));
         foreach (var type in viewModelTypes.OrderBy(t => t.Name, StringComparer.Ordinal))
@@ -72,8 +74,8 @@ public class GameScene
         scene.AddButton<UIButton>("退出游戏按钮");
         Click(scene.Buttons["退出游戏按钮"]).Event.AddListener(() => Signal.Send("功能", "退出游戏"));
 
-        var channelSelector = new GameObject("ChannelSelector").AddComponent<ChannelSelector>();
-        channelSelector.configs = Enum.GetNames(typeof(ChannelType))
+        scene.ChannelSelector = new GameObject("ChannelSelector").AddComponent<ChannelSelector>();
+        scene.ChannelSelector.configs = Enum.GetNames(typeof(ChannelType))
             .Select(name => new ChannelSelector.Config { value = name, targets = new[] { new GameObject(name + "专属") } })
             .ToArray();
         return scene;

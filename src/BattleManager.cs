@@ -113,8 +113,8 @@ public class BattleManager : MonoBehaviour
             // read but not used further here.
             Debug.LogFormat("*** 收到了 战斗开始 {0},{1},support={2},enable={3}", redTeam?.Count, blueTeam?.Count, isHost, enable);
 
-            BaseViewModel<战斗视图>.Instance.AddMessage("战斗开始");
             BaseViewModel<战斗视图>.Instance.OnBattleStart();
+            BaseViewModel<战斗视图>.Instance.AddMessage("战斗开始");
             // Resets the round counter so the next round event, even round 1, prints a new round
             // header.
             round = 0;

@@ -149,13 +149,14 @@ namespace ExitGames.Client.Photon
             catch (Exception e) when (e is System.IO.IOException || e is ObjectDisposedException || e is InvalidOperationException) { return false; }
         }
 
-        /// <summary>Hands what has arrived so far to the listener, on the calling thread.</summary>
+        /// <summary>Hands what has arrived so far to the listener, one at a time, on the calling thread; what a
+        /// throwing listener leaves stays queued for the next call.</summary>
         public void Service()
         {
-            List<object> batch;
-            lock (sync) { if (queue.Count == 0) return; batch = queue; queue = new List<object>(); }
-            foreach (object item in batch)
+            while (true)
             {
+                object item;
+                lock (sync) { if (queue.Count == 0) return; item = queue[0]; queue.RemoveAt(0); }
                 if (item is StatusCode status) listener.OnStatusChanged(status);
                 else if (item is OperationResponse response) listener.OnOperationResponse(response);
                 else if (item is EventData eventData) listener.OnEvent(eventData);

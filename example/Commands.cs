@@ -10,7 +10,7 @@ using UnityEngine;
 public static class Commands
 {
     /// <summary>
-    /// Runs one line: `X prop=value`, `X command`, `X List row command`, `show X`, `tap X`, `pause`, `resume`, or
+    /// Runs one line: `X prop=value`, `X command`, `X List row command`, `X Slot command`, `show X`, `tap X`, `pause`, `resume`, or
     /// `X` alone, which returns the screen's print-out. Returns what to print.
     /// </summary>
     public static string Run(GameScene scene, string line)
@@ -35,11 +35,18 @@ public static class Commands
         }
         if (words.Length >= 3)
         {
-            target = Rows(Property(target, words[1]).GetValue(target))[int.Parse(words[2])];
+            var value = Property(target, words[1]).GetValue(target);
+            if (!(value is IEnumerable)) return Execute(value, words[2]);
+            target = Rows(value)[int.Parse(words[2])];
             if (words.Length == 3) return Print(target);
         }
-        var command = (ICommand)Property(target, words[words.Length - 1]).GetValue(target);
-        if (command == null) throw new InvalidOperationException(words[words.Length - 1] + " 未绑定命令");
+        return Execute(target, words[words.Length - 1]);
+    }
+
+    private static string Execute(object target, string name)
+    {
+        var command = (ICommand)Property(target, name).GetValue(target);
+        if (command == null) throw new InvalidOperationException(name + " 未绑定命令");
         command.Execute();
         return "";
     }

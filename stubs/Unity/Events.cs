@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events: UnityEvent, UnityEvent<T0> and the UnityAction delegates.
+// Stand-in for Unity's UnityEngine.Events: UnityEvent and the UnityAction delegates.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -10,7 +10,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>
-    /// Listeners run in the order added; a listener added or removed during Invoke counts from the next Invoke.
+    /// Listeners run in the order added; a listener added during Invoke counts from the next Invoke.
     /// </summary>
     public class UnityEvent
     {
@@ -18,30 +18,11 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => _listeners.Add(call);
 
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
-
         public void Invoke()
         {
             foreach (var listener in _listeners.ToArray())
             {
                 listener();
-            }
-        }
-    }
-
-    public class UnityEvent<T0>
-    {
-        private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (var listener in _listeners.ToArray())
-            {
-                listener(arg0);
             }
         }
     }

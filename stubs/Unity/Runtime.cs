@@ -132,13 +132,6 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static readonly System.Random Source = new System.Random();
-
-        public static int Range(int minInclusive, int maxExclusive) =>
-            maxExclusive <= minInclusive ? minInclusive : Source.Next(minInclusive, maxExclusive);
-
-        public static float Range(float minInclusive, float maxInclusive) =>
-            minInclusive + (float)Source.NextDouble() * (maxInclusive - minInclusive);
     }
 
     /// <summary>

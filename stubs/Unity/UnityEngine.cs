@@ -90,8 +90,6 @@ namespace UnityEngine
 
         public bool activeSelf { get; private set; } = true;
 
-        public bool activeInHierarchy => activeSelf;
-
         public GameObject gameObject => this;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

@@ -124,10 +124,12 @@ public class GameScene
         return component;
     }
 
+    /// <summary>
+    /// The button's PointerClick behaviour (AddBehaviour gives the one already there).
+    /// </summary>
     private static UIBehaviour Click(GameObject button)
     {
-        var behaviours = button.GetComponent<UIButton>().behaviours;
-        return behaviours.GetBehaviour(UIBehaviour.Name.PointerClick) ?? behaviours.AddBehaviour(UIBehaviour.Name.PointerClick);
+        return button.GetComponent<UIButton>().behaviours.AddBehaviour(UIBehaviour.Name.PointerClick);
     }
 
     public void Tap(string button)

@@ -118,7 +118,7 @@ namespace Server
 
         private static string Text(JObject account, string field) => (string)account[field];
 
-        private static string Token(JObject account) => Text(account, "token") ?? "token-" + Text(account, "username");
+        private static string Token(JObject account) => Text(account, "token");
 
         private static string LoginBody(JObject account) => new JObject
         {

@@ -122,7 +122,7 @@ namespace Doozy.Runtime.UIManager
         /// <summary>
         /// The behaviour of that name, or null.
         /// </summary>
-        public UIBehaviour GetBehaviour(UIBehaviour.Name behaviourName) =>
+        private UIBehaviour GetBehaviour(UIBehaviour.Name behaviourName) =>
             _behaviours.Find(behaviour => behaviour.behaviourName == behaviourName);
     }
 }

@@ -194,7 +194,7 @@ public class GameManager : MonoBehaviour
     void OnOpenMessagePop(EventData response)
     {
         var str = (string) response.Parameters[1];
-        Debug.LogFormat("message pop is " + str);
+        Debug.Log("message pop is " + str);
     }
 
     private void OnDestroy()
@@ -395,17 +395,15 @@ public class GameManager : MonoBehaviour
         foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
         {
             Debug.Log(ni.Description);
-            if (ni.Description == "en0")
+            if (ni.Name == "en0")
             {
                 str = ni.GetPhysicalAddress().ToString();
                 break;
             }
 
-            str = ni.GetPhysicalAddress().ToString();
-
-            if (str != "")
+            if (str == "")
             {
-                break;
+                str = ni.GetPhysicalAddress().ToString();
             }
         }
         return str;

@@ -175,7 +175,7 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
     /// </summary>
     public static IEnumerator SendHttpPost(string path, string failMessage, Dictionary<string, string> form, Action<string> onSuccess)
     {
-        UnityWebRequest webRequest = UnityWebRequest.Post(JavaManager.ApiHost + "/api/" + path, form);
+        using UnityWebRequest webRequest = UnityWebRequest.Post(JavaManager.ApiHost + "/api/" + path, form);
         yield return webRequest.SendWebRequest();
         PostRequest(webRequest, failMessage, onSuccess, null);
     }

@@ -432,9 +432,8 @@ public class 装备视图 : BaseViewModel<装备视图>
                 }
             }
         }
-        // Runs even when no item list was read; in that case items is null and the Count access
-        // throws.
-        Debug.LogFormat("On洪荒_装备_已装备列表:" + items.Count);
+        // Runs even when no item list was read; the count is then left blank.
+        Debug.LogFormat("On洪荒_装备_已装备列表:" + items?.Count);
     }
 
     void On洪荒_装备_未装备列表(EventData response)

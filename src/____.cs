@@ -40,7 +40,7 @@ public class 读取配置 : MonoBehaviour
     IEnumerator LoadConfig()
     {
         string url = JavaManager.ApiHost + "/api/config/read?id=" + Id;
-        UnityWebRequest webRequest = UnityWebRequest.Get(url);
+        using UnityWebRequest webRequest = UnityWebRequest.Get(url);
         yield return webRequest.SendWebRequest();
         // On a network or HTTP error nothing is shown.
         if (!webRequest.isHttpError && !webRequest.isNetworkError)

@@ -101,7 +101,12 @@ public class 确认框视图 : BaseViewModel<确认框视图>
     {
         View.Hide(true);
         Debug.LogFormat($"你点击了拒绝按钮");
-        // Refuse always reports false to the server, even for dialogs opened with a local action.
+        // Only a dialog the server opened (no local action) reports false to the server.
+        if (ClientAcceptAction != null)
+        {
+            return;
+        }
+
         NetworkFactory.SendOperation(OperationCode.AcceptConfirmPanel, new object[]
         {
             false

@@ -94,7 +94,7 @@ public class 广告界面视图 : BaseViewModel<广告界面视图> {
             // clicked.
             vm.按钮 = new DelegateCommand(() => OnClickItem(vm));
             ItemList.Add(vm);
-            Debug.LogFormat("--- 广告=" + vm.Name);
+            Debug.Log("--- 广告=" + vm.Name);
         }
 
         if (result) {

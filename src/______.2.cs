@@ -42,7 +42,7 @@ public class 冒泡消息视图 : BaseViewModel<冒泡消息视图>
 
     private void OnOpenMessagePop(EventData eventData)
     {
-        // Parameter 1 must be a string or the cast throws; it is also used as a format string.
+        // Parameter 1 must be a string or the cast throws.
         ShowMessage((string) eventData.Parameters[1]);
     }
 
@@ -52,13 +52,13 @@ public class 冒泡消息视图 : BaseViewModel<冒泡消息视图>
     }
 
     /// <summary>
-    /// The string goes through string.Format, so a literal brace in server text throws
-    /// FormatException.
+    /// The string goes through string.Format only when arguments are given, so server text with a
+    /// literal brace is shown as it is.
     /// </summary>
     public static void ShowMessage(string str, params object[] args)
     {
         Debug.LogFormat("show message a1");
-        str = string.Format(str, args);
+        str = args.Length == 0 ? str : string.Format(str, args);
         var vm2 = new MessageViewModel(str);
         // The message is added before the view lookup, so it stays in the list even when the view
         // is missing.

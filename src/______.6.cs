@@ -369,7 +369,7 @@ public class 游戏登录视图 : BaseViewModel<游戏登录视图>
         StartCoroutine(NetworkFactory.SendHttpPost("sms/verify", "注册失败", req, (str) =>
         {
             同意隐私政策 = true;
-            PlayerPrefs.SetInt("china_ok", 1);
+            PlayerPrefs.SetInt("china_ok", 0);
             Debug.LogFormat($"登录成功");
             this.显示账号登录页面 = false;
             this.显示单纯手机登录页面 = false;
@@ -393,7 +393,7 @@ public class 游戏登录视图 : BaseViewModel<游戏登录视图>
         StartCoroutine(NetworkFactory.SendHttpPost("loginV2", "登录失败,请检查用户名和密码", req, (str) =>
         {
             同意隐私政策 = true;
-            PlayerPrefs.SetInt("china_ok", 1);
+            PlayerPrefs.SetInt("china_ok", 0);
             Debug.LogFormat($"登录成功");
             this.显示账号登录页面 = false;
             this.显示单纯手机登录页面 = false;
@@ -428,6 +428,7 @@ public class 游戏登录视图 : BaseViewModel<游戏登录视图>
 
         if (asyncHandler.Status != AsyncOperationStatus.Succeeded)
         {
+            Addressables.Release(asyncHandler);
             yield break;
         }
 
@@ -468,7 +469,7 @@ public class 游戏登录视图 : BaseViewModel<游戏登录视图>
     private IEnumerator GetUserInfo(string access_token)
     {
         //网页登录后的服务器地址
-        UnityWebRequest webRequestUser =
+        using UnityWebRequest webRequestUser =
             UnityWebRequest.Get(JavaManager.ApiHost + "/api/userwechat");
         webRequestUser.SetRequestHeader("Authorization", "Bearer " + access_token);
         webRequestUser.SetRequestHeader("Accept", "application/json");
@@ -492,7 +493,7 @@ public class 游戏登录视图 : BaseViewModel<游戏登录视图>
                 小提示视图.ShowMessage("解析错误，请联系管理员");
             }
 
-            // The server's value replaces the china_ok of 1 set locally at login.
+            // The server's value replaces the china_ok of 0 set locally at login.
             PlayerPrefs.SetInt("china_ok",
                 Convert.ToInt32(Convert.ToString(jsonObject["data"]?["attributes"]?["china_ok"])));
             PlayerPrefs.SetString("Nickname", Convert.ToString(jsonObject["data"]?["attributes"]?["username"]));
@@ -570,7 +571,7 @@ public class 游戏登录视图 : BaseViewModel<游戏登录视图>
             serverAddress = newServerAddress;
         }
 
-        url = serverAddress + ":" + PlayerPrefs.GetString("server_id");
+        url = string.IsNullOrEmpty(PlayerPrefs.GetString("server_id")) ? "" : serverAddress + ":" + PlayerPrefs.GetString("server_id");
 
         return url;
     }

@@ -123,7 +123,7 @@ public class 阵法详情视图: BaseViewModel<阵法详情视图>
         GameUtils.TryReadDic(response.Parameters, (byte)19, out int 消耗);
         GameUtils.TryReadDic(response.Parameters, (byte)10, out string 说明);
         
-        Debug.LogFormat("阵法详情==="+说明); 
+        Debug.Log("阵法详情==="+说明); 
 
         this.消耗 = 消耗;
         this.介绍 = 说明;

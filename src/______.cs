@@ -143,7 +143,7 @@ public class 人物界面视图 : BaseViewModel<人物界面视图>
                     Name = name,
                     GainValue = value
                 });
-                Debug.LogFormat("添加人物属性:" + name);
+                Debug.Log("添加人物属性:" + name);
             }
         }
     }

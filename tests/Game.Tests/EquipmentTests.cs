@@ -158,3 +158,20 @@ public class EquipmentTests : GameTest
         }
     }
 }
+
+public class EquippedListWithoutItemsTests : GameTest
+{
+    public EquippedListWithoutItemsTests() : base("{ 'Item_Equipment_Active_Get': [ { 'sub': 'Item_Equipment_Active_Result', 'params': { } } ] }")
+    {
+    }
+
+    [Fact]
+    public void EquippedListWithoutItems_LeavesSlotsEmptyWithoutThrowing()
+    {
+        Connect();
+        Run("show 装备视图");
+        WaitFor(() => Logged("On洪荒_装备_已装备列表:") || Logged("EXCEPTION"), "equipped list");
+        Assert.False(Logged("EXCEPTION"));
+        Assert.Equal("无", Get<装备视图>().武器.名字);
+    }
+}

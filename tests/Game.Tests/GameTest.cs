@@ -16,6 +16,8 @@ public abstract class GameTest : IDisposable
 
     protected readonly GameServer Server;
     protected readonly WebApi Web;
+    /// <summary>The data both stand-ins answer from; a test may change it before the request.</summary>
+    protected readonly JObject Data;
     protected readonly GameScene Scene;
     protected readonly List<string> Log = new List<string>();
 
@@ -34,6 +36,7 @@ public abstract class GameTest : IDisposable
                             'token': 'token-alice', 'china_ok': 1, 'avatarUrl': '', 'game_manager': false, 'game_tester': false } ],
             'announcements': { '1': { 'title': '开服公告', 'content': '欢迎' } } }");
         data["replies"] = JObject.Parse(replies);
+        Data = data;
         Server = new GameServer(data, 0);
         Server.Start();
         Web = new WebApi(data, 0, "127.0.0.1", Server.Port);

@@ -1,5 +1,6 @@
 // Tests of the login screen 游戏登录视图 (JOBS.md 28–38): version, login info, start game, account and SMS login.
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -74,6 +75,17 @@ public class LoginTests : GameTest
         Assert.Equal((1001, "token-alice"), ((int)auth[0], (string)auth[1]));
         Assert.Equal(("alice", "127.0.0.1"), (PlayerPrefs.GetString("Nickname"), PlayerPrefs.GetString("server_url")));
         Assert.True(Login.IsLogin && Login.同意隐私政策);
+    }
+
+    [Fact]
+    public void AccountLogin_ProfileRefused_LeavesAgeUnverified()
+    {
+        ((JObject)Data["accounts"][0]).Remove("token");
+        Tap("账号=alice");
+        Tap("密码=secret");
+        Tap("立即登录按钮");
+        WaitFor(() => Tip == "读取用户信息失败", "profile refused");
+        Assert.Equal((1001, false), (PlayerPrefs.GetInt("UserId"), 游戏登录视图.IsChinaVerify));
     }
 
     [Fact]

@@ -8,6 +8,7 @@ public class PopupTests : GameTest
     public PopupTests() : base(@"{ 'Auth': [
         { 'event': 'Message', 'params': { 'Message': '欢迎来到洪荒世界' } },
         { 'event': '提示操作', 'params': { '1': '离线收益' } },
+        { 'event': '提示操作', 'params': { '1': '离线收益{2小时}' } },
         { 'event': '任意入侵成功', 'params': { 'TitleType': '签到', 'MESSAGE': '签到成功', 'ShowQQ': true } },
         { 'event': 'OpenConfirmPanel', 'params': { '1': '是否观看广告？', '2': '广告' } } ] }")
     {
@@ -36,7 +37,8 @@ public class PopupTests : GameTest
     public void Job91_Bubble_EventAndCallAddRowsAndRemoveDropsOne()
     {
         var rows = Get<冒泡消息视图>().ItemViewModel;
-        WaitFor(() => rows.Any(r => r.Content == "离线收益") && Visible("冒泡消息视图"), "bubble");
+        WaitFor(() => rows.Any(r => r.Content == "离线收益{2小时}") && Visible("冒泡消息视图"), "bubble");
+        Assert.Contains(rows, r => r.Content == "离线收益");
         冒泡消息视图.ShowMessage("银币+{0}", 500);
         var row = rows.Last();
         Assert.Equal("银币+500", row.Content);
@@ -65,7 +67,7 @@ public class PopupTests : GameTest
     }
 
     [Fact]
-    public void Job94_Confirm_ServerAnswerOrLocalActionAndRefuseSendsFalse()
+    public void Job94_Confirm_ServerAnswerOrLocalAction_RefuseSendsFalseOnlyForServer()
     {
         var confirm = Get<确认框视图>();
         WaitFor(() => confirm.Title == "广告" && Visible("确认框视图"), "confirm");
@@ -81,7 +83,11 @@ public class PopupTests : GameTest
         confirm.OpenConfirm("退出", "确定退出？", () => accepted = true);
         Run("确认框视图 RefuseCommand");
         Assert.False(Visible("确认框视图"));
-        WaitFor(() => Received("AcceptConfirmPanel").Count == 2, "refuse");
-        Assert.Equal(new object[] { false }, Received("AcceptConfirmPanel")[1]);
+        confirm.OpenConfirm("广告", "是否观看广告？", null);
+        Run("确认框视图 RefuseCommand");
+        confirm.OpenConfirm("广告", "是否观看广告？", null);
+        Run("确认框视图 AcceptCommand");
+        WaitFor(() => Received("AcceptConfirmPanel").Count >= 3, "refuse");
+        Assert.Equal(new object[] { true, false, true }, Received("AcceptConfirmPanel").Select(a => a[0]));
     }
 }

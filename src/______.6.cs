@@ -571,7 +571,8 @@ public class 游戏登录视图 : BaseViewModel<游戏登录视图>
             serverAddress = newServerAddress;
         }
 
-        url = string.IsNullOrEmpty(PlayerPrefs.GetString("server_id")) ? "" : serverAddress + ":" + PlayerPrefs.GetString("server_id");
+        var serverId = PlayerPrefs.GetString("server_id");
+        url = string.IsNullOrEmpty(serverId) ? "" : serverAddress + ":" + serverId;
 
         return url;
     }

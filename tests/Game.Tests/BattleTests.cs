@@ -1,4 +1,4 @@
-// Tests of BattleManager (jobs 23–27): fight events from the game server stand-in turned into the battle screen's rows and log.
+// Tests of BattleManager: fight events from the game server stand-in turned into the battle screen's rows and log.
 using System.Linq;
 using Hope.Common.Model;
 using Xunit;
@@ -43,7 +43,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job23_BattleBegin_ClearsTheScreenLogsStartAndShowsRowsByCamp()
+    public void BattleBegin_ClearsTheScreenLogsStartAndShowsRowsByCamp()
     {
         Begin();
         Assert.Equal(new[] { "战斗开始" }, Lines);
@@ -53,7 +53,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job26_BattleInventory_FillsSnapshotsAndUpdatesTheRows()
+    public void BattleInventory_FillsSnapshotsAndUpdatesTheRows()
     {
         Begin();
         Run("战斗视图 签到按钮");
@@ -67,7 +67,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Job24_25_27_RoundsAndVideo_WriteTheLogAndReportVideoDone()
+    public void RoundsAndVideo_WriteTheLogAndReportVideoDone()
     {
         Begin();
         Run("战斗视图 广告按钮");

@@ -1,4 +1,4 @@
-// Tests of the button components and small MonoBehaviours (jobs 18–22): 读取配置, 红点控制器, GraphNodeLoader, ChannelSelector, AutoDestroy.
+// Tests of the button components and small MonoBehaviours: 读取配置, 红点控制器, GraphNodeLoader, ChannelSelector, AutoDestroy.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -11,7 +11,7 @@ public class ButtonTests : GameTest
     private GameObject Target(string channel) => Scene.ChannelSelector.configs.Single(c => c.value == channel).targets[0];
 
     [Fact]
-    public void Job18_读取配置_ShowsTheAnnouncementInTheNoticeBox()
+    public void 读取配置_ShowsTheAnnouncementInTheNoticeBox()
     {
         Run("tap 读取配置");
         WaitFor(() => Scene.Views["提示框视图"].isVisible, "notice");
@@ -30,7 +30,7 @@ public class ButtonTests : GameTest
     }
 
     [Fact]
-    public void Job19_红点控制器_BadgeShownUntilClickedThenRemembered()
+    public void 红点控制器_BadgeShownUntilClickedThenRemembered()
     {
         Assert.True(Badge.activeSelf);
         Run("tap 红点控制器");
@@ -48,7 +48,7 @@ public class ButtonTests : GameTest
     }
 
     [Fact]
-    public void Job20_GraphNodeLoader_ClickSendsItsSignalAndOpensTheNode()
+    public void GraphNodeLoader_ClickSendsItsSignalAndOpensTheNode()
     {
         Assert.False(Scene.Views["首页视图"].isVisible);
         Run("tap GraphNodeLoader");
@@ -56,7 +56,7 @@ public class ButtonTests : GameTest
     }
 
     [Fact]
-    public void Job21_ChannelSelector_ShowsOnlyTheChannelsTargets()
+    public void ChannelSelector_ShowsOnlyTheChannelsTargets()
     {
         Assert.True(Target("TapTap").activeSelf);
         Assert.False(Target("Official").activeSelf);
@@ -83,7 +83,7 @@ public class ButtonTests : GameTest
     }
 
     [Fact]
-    public void Job22_AutoDestroy_BubbleRowFadesThenRemovesItself()
+    public void AutoDestroy_BubbleRowFadesThenRemovesItself()
     {
         冒泡消息视图.ShowMessage("获得银币");
         var row = Get<冒泡消息视图>().ItemViewModel.Single();

@@ -1,4 +1,4 @@
-// Tests of 修行视图, 种族视图 + 种族详情视图 and 神魂视图 + 神魂详情视图 (JOBS.md 76–81).
+// Tests of 修行视图, 种族视图 + 种族详情视图 and 神魂视图 + 神魂详情视图.
 // ParameterKey keys: 30 List, 31 Id, 32 Type, 33 Name, 34 Level, 35 Owned, 36 Needed, 37 Quality, 38 IsUsed,
 // 39 attributes (40 name, 41 value), 42 price.
 using System.Linq;
@@ -14,7 +14,7 @@ public class CultivationTests : ScreenTest
     }
 
     [Fact]
-    public void Job76_CultivationList_ShowsRowsAndRowUpgrades()
+    public void CultivationList_ShowsRowsAndRowUpgrades()
     {
         WaitFor(() => Get<修行视图>().ItemList.Count == 1, "rows");
         var row = Get<修行视图>().ItemList[0];
@@ -39,7 +39,7 @@ public class RaceTests : ScreenTest
     }
 
     [Fact]
-    public void Job77_RaceList_SplitsUsedAndRowEquips()
+    public void RaceList_SplitsUsedAndRowEquips()
     {
         var view = Get<种族视图>();
         var row = view.已激活列表.Single();
@@ -50,7 +50,7 @@ public class RaceTests : ScreenTest
     }
 
     [Fact]
-    public void Job78_RaceDetail_ShowsPopup()
+    public void RaceDetail_ShowsPopup()
     {
         Open("种族视图 已激活列表 0 按钮", "种族详情视图");
         var d = Get<种族详情视图>();
@@ -59,7 +59,7 @@ public class RaceTests : ScreenTest
     }
 
     [Fact]
-    public void Job79_RaceActions_SendIdAndHideWhereDue()
+    public void RaceActions_SendIdAndHideWhereDue()
     {
         Buttons("种族视图 已激活列表 0 按钮", "种族详情视图", Human, ("升级按钮", "洪荒_种族升级", false), ("重置按钮", "9080", false),
             ("关闭按钮", null, true), ("装备按钮", "洪荒_种族装备", true), ("卸下按钮", "洪荒_种族卸下", true));
@@ -80,7 +80,7 @@ public class SoulTests : ScreenTest
     }
 
     [Fact]
-    public void Job80_SoulList_ShowsRowsAndRowAsksDetail()
+    public void SoulList_ShowsRowsAndRowAsksDetail()
     {
         var row = Get<神魂视图>().ItemList[0];
         Assert.Equal(("青龙之魂", "神魂", 2, 8, 10, GameManager.Instance.红色颜色), (row.名字, row.分类, row.等级, row.拥有数量, row.升级需要数量, row.颜色));
@@ -89,7 +89,7 @@ public class SoulTests : ScreenTest
     }
 
     [Fact]
-    public void Job81_SoulDetail_ShowsPopupUpgradesAndCloses()
+    public void SoulDetail_ShowsPopupUpgradesAndCloses()
     {
         Open("神魂视图 ItemList 0 按钮", "神魂详情视图");
         var d = Get<神魂详情视图>();

@@ -1,4 +1,4 @@
-// Tests of 装备视图 and 装备详情视图 (JOBS.md 58–66) over the server stand-in.
+// Tests of 装备视图 and 装备详情视图 over the server stand-in.
 using System.Linq;
 using Hope.Common.Meta.Model;
 using MongoDB.Bson;
@@ -48,7 +48,7 @@ public class EquipmentTests : GameTest
     }
 
     [Fact]
-    public void Job58_Load_AsksBothListsAndFillsSlotsAndRows()
+    public void Load_AsksBothListsAndFillsSlotsAndRows()
     {
         Assert.Single(Received("Item_Equipment_Active_Get"));
         Assert.Equal(new object[] { (byte)0, (byte)0, (byte)0, false, 1 }, Received(Query).Single());
@@ -60,7 +60,7 @@ public class EquipmentTests : GameTest
     }
 
     [Fact]
-    public void Job59_Filters_NamedOptionsAndQueryOnChangeWithByteValues()
+    public void Filters_NamedOptionsAndQueryOnChangeWithByteValues()
     {
         Assert.Equal(new[] { "白", "绿", "蓝", "红" }, View.QualityOptions.Skip(1));
         Run("装备视图 LevelIndex=3");
@@ -72,7 +72,7 @@ public class EquipmentTests : GameTest
     }
 
     [Fact]
-    public void Job60_Paging_BubblesAtBothBoundsElseQueriesNewPage()
+    public void Paging_BubblesAtBothBoundsElseQueriesNewPage()
     {
         Run("装备视图 上一页按钮");
         Assert.Equal("前面没有数据了", Bubbles);
@@ -85,7 +85,7 @@ public class EquipmentTests : GameTest
     }
 
     [Fact]
-    public void Job61_Storage_FlipsLockAndQueriesPageOne()
+    public void Storage_FlipsLockAndQueriesPageOne()
     {
         Run("装备视图 下一页按钮");
         Run("装备视图 仓库按钮");
@@ -94,7 +94,7 @@ public class EquipmentTests : GameTest
     }
 
     [Fact]
-    public void Job62_OneKeySale_SendsQualityThenRequeriesPageOne()
+    public void OneKeySale_SendsQualityThenRequeriesPageOne()
     {
         Run("装备视图 下一页按钮");
         foreach (var colour in new[] { "白", "绿", "蓝", "红" }) Run("装备视图 一键出售" + colour + "色按钮");
@@ -105,7 +105,7 @@ public class EquipmentTests : GameTest
     }
 
     [Fact]
-    public void Job63_Tap_RowAndSlotAskForDetail()
+    public void Tap_RowAndSlotAskForDetail()
     {
         Run("装备视图 ItemList 0 按钮");
         Run("装备视图 武器 按钮");
@@ -125,7 +125,7 @@ public class EquipmentTests : GameTest
     }
 
     [Fact]
-    public void Job64_Updates_AddAndRemoveRowsAndSlots()
+    public void Updates_AddAndRemoveRowsAndSlots()
     {
         OpenDetail();
         Run("装备详情视图 装备按钮");
@@ -135,7 +135,7 @@ public class EquipmentTests : GameTest
     }
 
     [Fact]
-    public void Job65_Compare_ShowsBothItems()
+    public void Compare_ShowsBothItems()
     {
         OpenDetail();
         var detail = Get<装备详情视图>();
@@ -145,7 +145,7 @@ public class EquipmentTests : GameTest
     }
 
     [Fact]
-    public void Job66_Actions_HideAndSendItemB_CloseHides()
+    public void Actions_HideAndSendItemB_CloseHides()
     {
         // 装备 last: its reply swaps the rows.
         var ops = new[] { ("关闭", null), ("锁定", "EquipmentLock"), ("解锁", "EquipmentUnLock"), ("出售", "EquipmentSale"), ("装备", "EquipmentEquip") };

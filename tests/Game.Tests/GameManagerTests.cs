@@ -1,4 +1,4 @@
-// Tests of GameManager (JOBS.md 1–17): bootstrap, heartbeat, auth, entering the game and the server's pushes.
+// Tests of GameManager: bootstrap, heartbeat, auth, entering the game and the server's pushes.
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
@@ -35,7 +35,7 @@ public class GameManagerTests : GameTest
     private static void Push(short code) => NetworkFactory.SendOperationEvent(code);
 
     [Fact]
-    public void Job01_Bootstrap_FrameRateNoSleepAndOneInstance()
+    public void Bootstrap_FrameRateNoSleepAndOneInstance()
     {
         var first = GameManager.Instance;
         Application.targetFrameRate = -1;
@@ -47,7 +47,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job02_Heartbeat_Every10sWithTimeScale_NoneWhilePaused()
+    public void Heartbeat_Every10sWithTimeScale_NoneWhilePaused()
     {
         Enter();
         WaitFor(() => Received("上报客户端状态").Any(), "enter report");
@@ -66,7 +66,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job03_Resume_TellsServerForeground()
+    public void Resume_TellsServerForeground()
     {
         Enter();
         WaitFor(() => Received("通知服务器游戏前台运行").Count == 1, "enter notice");
@@ -76,7 +76,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job04_Auth_SendsThirteenValuesInOrder()
+    public void Auth_SendsThirteenValuesInOrder()
     {
         PlayerPrefs.SetInt("UserId", 1001);
         PlayerPrefs.SetString("Token", "token-alice");
@@ -87,7 +87,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job05_06_AuthOk_StoresServerFlagsAndEntersWithPlayer0()
+    public void AuthOk_StoresServerFlagsAndEntersWithPlayer0()
     {
         GameManager.OriginalServerId = 0;
         GameManager.ServerName = GameManager.OriginalServerName = null;
@@ -98,7 +98,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job07_EnterOk_ShowsLevelAndHomeReportsAndToasts()
+    public void EnterOk_ShowsLevelAndHomeReportsAndToasts()
     {
         GameManager.DisconnectReason = Reason.被其他人顶号;
         Enter();
@@ -113,7 +113,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job07_PendingAward_NoNodeLoaded()
+    public void PendingAward_NoNodeLoaded()
     {
         JavaManager.TryGetPendingAward = true;
         try
@@ -128,7 +128,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job09_CharacterCreated_EntersWithItsPlayerId()
+    public void CharacterCreated_EntersWithItsPlayerId()
     {
         Connect();
         WaitReceived("EnterGame");
@@ -141,7 +141,7 @@ public class GameManagerTests : GameTest
     [InlineData(9010, "人物界面视图")] // SendSignal
     [InlineData(9015, "道具视图")] // OpenUiNode
     [InlineData(9016, "技能视图")] // Ui_打开视图
-    public void Job10_15_ServerOpensNode(short code, string view)
+    public void ServerOpensNode(short code, string view)
     {
         Connect();
         Push(code);
@@ -151,7 +151,7 @@ public class GameManagerTests : GameTest
     [Theory]
     [InlineData(9011, "Application.OpenURL https://a.example/")]
     [InlineData(9014, "message pop is 弹出")]
-    public void Job11_14_BrowserAndMessagePop(short code, string line)
+    public void BrowserAndMessagePop(short code, string line)
     {
         Connect();
         Push(code);
@@ -159,7 +159,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job12_QQGroup_DeviceRefuses_ShowsTip()
+    public void QQGroup_DeviceRefuses_ShowsTip()
     {
         Connect();
         Push(9012);
@@ -169,7 +169,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job13_ResetReason_SetsUnknown()
+    public void ResetReason_SetsUnknown()
     {
         Enter();
         GameManager.DisconnectReason = Reason.进入跨服;
@@ -178,7 +178,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job16_Logout_SendsLogout()
+    public void Logout_SendsLogout()
     {
         Connect();
         GameManager.Instance.Logout();
@@ -186,7 +186,7 @@ public class GameManagerTests : GameTest
     }
 
     [Fact]
-    public void Job17_GoHome_FromLevel2_DisconnectsAndLoadsLobbyOnce()
+    public void GoHome_FromLevel2_DisconnectsAndLoadsLobbyOnce()
     {
         Enter();
         GameManager.IsGoingHome = false;
@@ -209,7 +209,7 @@ public class GameManagerHomeTownTests : GameTest
     }
 
     [Fact]
-    public void Job07_HomeTown_LoadsBattleNode()
+    public void HomeTown_LoadsBattleNode()
     {
         Connect();
         WaitFor(() => Scene.Views["战斗视图"].isVisible, "battle");
@@ -227,7 +227,7 @@ public class AuthErrorTests : GameTest
     }
 
     [Fact]
-    public void Job05_AuthErrors_VersionBanDebugAndOtherCode_TipAndStop()
+    public void AuthErrors_VersionBanDebugAndOtherCode_TipAndStop()
     {
         var tips = new List<string>();
         Get<小提示视图>().PropertyChanged += (_, _) => tips.Add(Get<小提示视图>().Message);
@@ -249,7 +249,7 @@ public class EnterGameErrorTests : GameTest
     }
 
     [Fact]
-    public void Job07_08_EnterErrors_FailureAndNoPlayerLog_CrossServerDisconnects()
+    public void EnterErrors_FailureAndNoPlayerLog_CrossServerDisconnects()
     {
         Connect();
         WaitFor(() => NetworkFactory.StatusCode != StatusCode.Connect, "disconnect");

@@ -1,4 +1,4 @@
-// Tests of the top bar, character, home, activity and battle screens (jobs 42–54), over the game server stand-in.
+// Tests of the top bar, character, home, activity and battle screens, over the game server stand-in.
 using System.Linq;
 using Xunit;
 
@@ -20,7 +20,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job42_TopBar_ShowAsksAndFillsInfoAndCurrencies()
+    public void TopBar_ShowAsksAndFillsInfoAndCurrencies()
     {
         var top = Get<顶部角色信息视图>();
         Run("顶部角色信息视图 改名按钮");
@@ -32,7 +32,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job43_TopBar_RenamePanelAndRenameRequest()
+    public void TopBar_RenamePanelAndRenameRequest()
     {
         Run("顶部角色信息视图 改名按钮");
         Assert.True(Get<顶部角色信息视图>().显示改名界面);
@@ -44,7 +44,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job44_TopBar_RateAsksServerThenOpensReview()
+    public void TopBar_RateAsksServerThenOpensReview()
     {
         Run("顶部角色信息视图 游戏打分按钮");
         WaitFor(() => Logged("com.dalravan.game.JavaManager.openReview"), "review");
@@ -52,7 +52,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job45_Character_ShowFillsInfoStatsAndCurrencies()
+    public void Character_ShowFillsInfoStatsAndCurrencies()
     {
         var me = Get<人物界面视图>();
         Run("show 人物界面视图");
@@ -62,7 +62,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job46_Character_RenamePanelAndRenameRequest()
+    public void Character_RenamePanelAndRenameRequest()
     {
         Run("人物界面视图 改名按钮");
         Assert.True(Get<人物界面视图>().显示改名界面);
@@ -74,7 +74,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job47_Home_ShowListsActivitiesThenAsksReportHalfSecondLater()
+    public void Home_ShowListsActivitiesThenAsksReportHalfSecondLater()
     {
         Run("show 首页视图");
         WaitFor(() => Get<首页视图>().活动列表.Count == 1, "activities");
@@ -87,7 +87,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job48_50_ActivityRowOpensDungeonAndMonsterRowStartsBattle()
+    public void ActivityRowOpensDungeonAndMonsterRowStartsBattle()
     {
         Run("show 首页视图");
         WaitFor(() => Get<首页视图>().活动列表.Count == 1, "activities");
@@ -103,7 +103,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job51_52_PreparationFillsBattleScreenAndControlsSendMaster()
+    public void PreparationFillsBattleScreenAndControlsSendMaster()
     {
         var battle = Get<战斗视图>();
         Run("战斗视图 开始战斗按钮");
@@ -116,7 +116,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job49_53_NewBattle_ClearsListsAndAsksAreaOnlyWhileHomeVisible()
+    public void NewBattle_ClearsListsAndAsksAreaOnlyWhileHomeVisible()
     {
         var battle = Get<战斗视图>();
         Assert.Same(Scene.Views["首页视图"], Get<首页视图>().HomeView);
@@ -130,7 +130,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job54_AddMessage_AddsRowAndScrollsToBottom()
+    public void AddMessage_AddsRowAndScrollsToBottom()
     {
         var battle = Get<战斗视图>();
         battle.AddMessage("第一行");

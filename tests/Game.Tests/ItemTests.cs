@@ -1,4 +1,4 @@
-// Tests of 道具视图 and 道具详情视图 (JOBS.md 55–57) over the server stand-in.
+// Tests of 道具视图 and 道具详情视图 over the server stand-in.
 using System.Linq;
 using MongoDB.Bson;
 using Xunit;
@@ -25,7 +25,7 @@ public class ItemTests : GameTest
     }
 
     [Fact]
-    public void Job55_ItemList_ShowsRowsAndRowAsksForDetail()
+    public void ItemList_ShowsRowsAndRowAsksForDetail()
     {
         var row = Get<道具视图>().ItemList.Single();
         Assert.Equal(("回春丹", 12), (row.名字, row.拥有数量));
@@ -35,7 +35,7 @@ public class ItemTests : GameTest
     }
 
     [Fact]
-    public void Job56_ItemDetail_ShowsPopupWithStats()
+    public void ItemDetail_ShowsPopupWithStats()
     {
         OpenDetail();
         var detail = Get<道具详情视图>();
@@ -45,7 +45,7 @@ public class ItemTests : GameTest
     }
 
     [Fact]
-    public void Job57_ItemUse_SendsIdAndHides_CloseHides()
+    public void ItemUse_SendsIdAndHides_CloseHides()
     {
         OpenDetail();
         Run("道具详情视图 关闭按钮");

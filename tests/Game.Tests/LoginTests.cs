@@ -1,4 +1,4 @@
-// Tests of the login screen 游戏登录视图 (JOBS.md 28–38): version, login info, start game, account and SMS login.
+// Tests of the login screen 游戏登录视图: version, login info, start game, account and SMS login.
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -17,7 +17,7 @@ public class LoginTests : GameTest
     private void Tap(string command) => Run("游戏登录视图 " + command);
 
     [Fact]
-    public void Job28_Setup_VersionFromCodeAndAsset()
+    public void Setup_VersionFromCodeAndAsset()
     {
         WaitFor(() => Login.Version == "版本号:1.0.0（1）", "version");
         Assert.Equal(1, GameManager.AssetNumber);
@@ -25,7 +25,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void Job29_Show_LoadsLoginInfoAndConsent_ClearsState()
+    public void Show_LoadsLoginInfoAndConsent_ClearsState()
     {
         Assert.Equal(("未登录", false), (Login.Nickname, Login.IsLogin));
         PlayerPrefs.SetInt("UserId", 1001);
@@ -40,7 +40,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void Job30_38_StartGame_ConsentLoginAgeThenConnect_StatusFollows()
+    public void StartGame_ConsentLoginAgeThenConnect_StatusFollows()
     {
         Tap("开始游戏按钮");
         Assert.Equal("需要阅读并接受隐私政策", Tip);
@@ -66,7 +66,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void Job31_AccountLogin_StoresProfileAndConnectsWithToken()
+    public void AccountLogin_StoresProfileAndConnectsWithToken()
     {
         Tap("账号=alice");
         Tap("密码=secret");
@@ -89,7 +89,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void Job32_SmsCode_CountsDownAndConfirmsSending()
+    public void SmsCode_CountsDownAndConfirmsSending()
     {
         Tap("手机号码=13800000000");
         Tap("发送验证码按钮");
@@ -98,7 +98,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void Job33_SmsLogin_VerifiesCodeAndConnects()
+    public void SmsLogin_VerifiesCodeAndConnects()
     {
         Tap("手机号码=13800000000");
         Tap("验证码=123456");
@@ -108,7 +108,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void Job34_AccountPage_OpensWhenLoggedOut_BackCloses_LoggedInTips()
+    public void AccountPage_OpensWhenLoggedOut_BackCloses_LoggedInTips()
     {
         Tap("账号登录按钮");
         Assert.True(Login.显示账号登录页面);
@@ -120,7 +120,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void Job35_LogoutButton_ClearsPrefsAndInfo()
+    public void LogoutButton_ClearsPrefsAndInfo()
     {
         PlayerPrefs.SetInt("UserId", 1001);
         PlayerPrefs.SetString("Nickname", "alice");
@@ -131,7 +131,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void Job36_SwitchServer_TogglesTestAddress()
+    public void SwitchServer_TogglesTestAddress()
     {
         PlayerPrefs.SetString("server_url", "127.0.0.1");
         PlayerPrefs.SetString("server_id", "5055");
@@ -142,7 +142,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void Job37_TestButtons_OpenEachPopup()
+    public void TestButtons_OpenEachPopup()
     {
         Tap("提示框测试按钮");
         Tap("确认框测试按钮");

@@ -1,4 +1,4 @@
-// Tests of the popups (jobs 89–94): 小提示视图, 冒泡消息视图, 提示框视图, 确认框视图, opened by server events and by calls.
+// Tests of the popups: 小提示视图, 冒泡消息视图, 提示框视图, 确认框视图, opened by server events and by calls.
 using System.Linq;
 using Xunit;
 
@@ -18,7 +18,7 @@ public class PopupTests : GameTest
     private bool Visible(string view) => Scene.Views[view].isVisible;
 
     [Fact]
-    public void Job89_Tip_MessageEventAndCallsShowTheText()
+    public void Tip_MessageEventAndCallsShowTheText()
     {
         WaitFor(() => Get<小提示视图>().Message == "欢迎来到洪荒世界" && Visible("小提示视图"), "tip");
         小提示视图.ShowTips("背包已满");
@@ -26,7 +26,7 @@ public class PopupTests : GameTest
     }
 
     [Fact]
-    public void Job90_Tip_AcceptHides()
+    public void Tip_AcceptHides()
     {
         WaitFor(() => Visible("小提示视图"), "tip");
         Get<小提示视图>().Accept();
@@ -34,7 +34,7 @@ public class PopupTests : GameTest
     }
 
     [Fact]
-    public void Job91_Bubble_EventAndCallAddRowsAndRemoveDropsOne()
+    public void Bubble_EventAndCallAddRowsAndRemoveDropsOne()
     {
         var rows = Get<冒泡消息视图>().ItemViewModel;
         WaitFor(() => rows.Any(r => r.Content == "离线收益{2小时}") && Visible("冒泡消息视图"), "bubble");
@@ -47,7 +47,7 @@ public class PopupTests : GameTest
     }
 
     [Fact]
-    public void Job92_Bubble_ShowSetsSampleHeader()
+    public void Bubble_ShowSetsSampleHeader()
     {
         Run("show 冒泡消息视图");
         var bubble = Get<冒泡消息视图>();
@@ -55,7 +55,7 @@ public class PopupTests : GameTest
     }
 
     [Fact]
-    public void Job93_Alert_EventAndShowFillTheBoxAndAcceptHides()
+    public void Alert_EventAndShowFillTheBoxAndAcceptHides()
     {
         var alert = Get<提示框视图>();
         WaitFor(() => alert.Title == "签到" && Visible("提示框视图"), "alert");
@@ -67,7 +67,7 @@ public class PopupTests : GameTest
     }
 
     [Fact]
-    public void Job94_Confirm_ServerAnswerOrLocalAction_RefuseSendsFalseOnlyForServer()
+    public void Confirm_ServerAnswerOrLocalAction_RefuseSendsFalseOnlyForServer()
     {
         var confirm = Get<确认框视图>();
         WaitFor(() => confirm.Title == "广告" && Visible("确认框视图"), "confirm");

@@ -1,4 +1,4 @@
-// Tests of the reconnect overlay 网络重连视图 (JOBS.md 39–41) over a game in progress.
+// Tests of the reconnect overlay 网络重连视图 over a game in progress.
 using System.Linq;
 using Doozy.Runtime.UIManager.Containers;
 using ExitGames.Client.Photon;
@@ -20,7 +20,7 @@ public class ReconnectTests : GameTest
     }
 
     [Fact]
-    public void Job39_ConnectionLost_ShowsOverlayReconnectsAndHides()
+    public void ConnectionLost_ShowsOverlayReconnectsAndHides()
     {
         Enter();
         NetworkFactory.Instance.Disconnect();
@@ -30,7 +30,7 @@ public class ReconnectTests : GameTest
     }
 
     [Fact]
-    public void Job39_ServerGone_OverlayStaysAndKeepsTrying()
+    public void ServerGone_OverlayStaysAndKeepsTrying()
     {
         Enter();
         Server.Dispose();
@@ -41,7 +41,7 @@ public class ReconnectTests : GameTest
     }
 
     [Fact]
-    public void Job40_QuitSignal_StopsGameDisconnectsAndHides()
+    public void QuitSignal_StopsGameDisconnectsAndHides()
     {
         Enter();
         Overlay.InstantShow();
@@ -54,7 +54,7 @@ public class ReconnectTests : GameTest
     }
 
     [Fact]
-    public void Job41_EnteringGame_HidesOverlay()
+    public void EnteringGame_HidesOverlay()
     {
         Overlay.InstantShow();
         Time.timeScale = 0; // the 1-s poll stands still, so only entering the game can hide the overlay

@@ -1,4 +1,4 @@
-// Tests of 商店视图 + 商店详情视图, 排行视图, 羁绊视图 and 广告界面视图 (JOBS.md 82–88).
+// Tests of 商店视图 + 商店详情视图, 排行视图, 羁绊视图 and 广告界面视图.
 using System.Linq;
 using Hope.Common.Meta.Model;
 using UnityEngine;
@@ -32,7 +32,7 @@ public class ShopTests : ScreenTest
     }
 
     [Fact]
-    public void Job82_ShopList_ShowsGoodsAndRowAsksDetail()
+    public void ShopList_ShowsGoodsAndRowAsksDetail()
     {
         Show<商店视图>(v => v.ItemList.Count);
         var row = Get<商店视图>().ItemList[0];
@@ -42,7 +42,7 @@ public class ShopTests : ScreenTest
     }
 
     [Fact]
-    public void Job83_ShopDetail_ShowsPopup()
+    public void ShopDetail_ShowsPopup()
     {
         OpenShopDetail();
         var d = Get<商店详情视图>();
@@ -51,7 +51,7 @@ public class ShopTests : ScreenTest
     }
 
     [Fact]
-    public void Job84_ShopBuy_SendsIdAndAmount_CloseHides()
+    public void ShopBuy_SendsIdAndAmount_CloseHides()
     {
         OpenShopDetail();
         for (var i = 1; i <= 6; i++) Run("商店详情视图 购买按钮" + i);
@@ -62,7 +62,7 @@ public class ShopTests : ScreenTest
     }
 
     [Fact]
-    public void Job85_Ranking_ShowsRankRows()
+    public void Ranking_ShowsRankRows()
     {
         Show<排行视图>(v => v.ItemList.Count);
         var row = Get<排行视图>().ItemList[0];
@@ -70,7 +70,7 @@ public class ShopTests : ScreenTest
     }
 
     [Fact]
-    public void Job86_Bonds_ShowsRowsAndRowBubblesInDevelopment()
+    public void Bonds_ShowsRowsAndRowBubblesInDevelopment()
     {
         Show<羁绊视图>(v => v.ItemList.Count);
         var row = Get<羁绊视图>().ItemList[0];
@@ -81,7 +81,7 @@ public class ShopTests : ScreenTest
     }
 
     [Fact]
-    public void Job87_AdPanel_ShowsRewardsAndAdFreeDate_RowSendsId()
+    public void AdPanel_ShowsRewardsAndAdFreeDate_RowSendsId()
     {
         Show<广告界面视图>(v => v.ItemList.Count);
         var view = Get<广告界面视图>();
@@ -93,7 +93,7 @@ public class ShopTests : ScreenTest
     }
 
     [Fact]
-    public void Job88_AdPanel_ShowAdReplyCallsDeviceWithUserAndContent()
+    public void AdPanel_ShowAdReplyCallsDeviceWithUserAndContent()
     {
         PlayerPrefs.SetInt("UserId", 1001);
         Show<广告界面视图>(v => v.ItemList.Count);

@@ -1,4 +1,4 @@
-// Tests of 技能, 法宝 and 阵法 with their detail popups (JOBS.md 67–75), and the shared steps of the list+detail screens.
+// Tests of 技能, 法宝 and 阵法 with their detail popups, and the shared steps of the list+detail screens.
 using System.Linq;
 using MongoDB.Bson;
 using Xunit;
@@ -61,7 +61,7 @@ public class SkillTests : ScreenTest
     }
 
     [Fact]
-    public void Job67_SkillList_SplitsEquippedAndRowAsksUpgrade()
+    public void SkillList_SplitsEquippedAndRowAsksUpgrade()
     {
         var view = Get<技能视图>();
         var row = view.已激活列表.Single();
@@ -72,7 +72,7 @@ public class SkillTests : ScreenTest
     }
 
     [Fact]
-    public void Job68_SkillDetail_ShowsPopup()
+    public void SkillDetail_ShowsPopup()
     {
         Open("技能视图 已激活列表 0 按钮", "技能详情视图");
         var d = Get<技能详情视图>();
@@ -81,7 +81,7 @@ public class SkillTests : ScreenTest
     }
 
     [Fact]
-    public void Job69_SkillActions_SendIdAndHideWhereDue()
+    public void SkillActions_SendIdAndHideWhereDue()
     {
         Buttons("技能视图 已激活列表 0 按钮", "技能详情视图", Thunder, ("升级按钮", "技能升级", false), ("重置按钮", "技能一键重置", false),
             ("关闭按钮", null, true), ("装备按钮", "技能装备", true), ("卸下按钮", "技能卸下", true));
@@ -103,7 +103,7 @@ public class TreasureTests : ScreenTest
     }
 
     [Fact]
-    public void Job70_TreasureList_SplitsEquippedAndRowAsksDetail()
+    public void TreasureList_SplitsEquippedAndRowAsksDetail()
     {
         var view = Get<法宝视图>();
         var row = view.已激活列表.Single();
@@ -114,7 +114,7 @@ public class TreasureTests : ScreenTest
     }
 
     [Fact]
-    public void Job71_TreasureDetail_ShowsPopup()
+    public void TreasureDetail_ShowsPopup()
     {
         Open("法宝视图 已激活列表 0 按钮", "法宝详情视图");
         var d = Get<法宝详情视图>();
@@ -123,7 +123,7 @@ public class TreasureTests : ScreenTest
     }
 
     [Fact]
-    public void Job72_TreasureActions_SendIdAndHideWhereDue()
+    public void TreasureActions_SendIdAndHideWhereDue()
     {
         Buttons("法宝视图 已激活列表 0 按钮", "法宝详情视图", Seal, ("升级按钮", "法宝升级", false), ("重置按钮", "法宝一键重置", false),
             ("关闭按钮", null, true), ("装备按钮", "法宝装备", true), ("卸下按钮", "法宝卸下", true));
@@ -145,7 +145,7 @@ public class FormationTests : ScreenTest
     }
 
     [Fact]
-    public void Job73_FormationList_SplitsEnabledAndRowAsksDetail()
+    public void FormationList_SplitsEnabledAndRowAsksDetail()
     {
         var view = Get<阵法视图>();
         var row = view.已激活列表.Single();
@@ -156,7 +156,7 @@ public class FormationTests : ScreenTest
     }
 
     [Fact]
-    public void Job74_FormationDetail_ShowsPopup()
+    public void FormationDetail_ShowsPopup()
     {
         Open("阵法视图 已激活列表 0 按钮", "阵法详情视图");
         var d = Get<阵法详情视图>();
@@ -165,7 +165,7 @@ public class FormationTests : ScreenTest
     }
 
     [Fact]
-    public void Job75_FormationActions_SendIdAndHideWhereDue()
+    public void FormationActions_SendIdAndHideWhereDue()
     {
         Buttons("阵法视图 已激活列表 0 按钮", "阵法详情视图", Bagua, ("升级按钮", "R_阵法升级", false),
             ("关闭按钮", null, true), ("装备按钮", "R_阵法装备", true), ("卸下按钮", "R_阵法卸下", true));

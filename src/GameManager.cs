@@ -229,10 +229,10 @@ public class GameManager : MonoBehaviour
     void OnSendSignal(EventData response)
     {
         string group;
-        response.Parameters.TryReadDic((byte) 1, out group);
+        response.Parameters.TryReadDic(1, out group);
 
         string name;
-        response.Parameters.TryReadDic((byte) 2, out name);
+        response.Parameters.TryReadDic(2, out name);
 
         Signal.Send(group, name, "");
     }
@@ -272,7 +272,7 @@ public class GameManager : MonoBehaviour
     void On打开QQ群(EventData response)
     {
         string key;
-        response.Parameters.TryReadDic((byte) 1, out key);
+        response.Parameters.TryReadDic(1, out key);
         JoinQQGroup(key);
     }
 
@@ -294,7 +294,7 @@ public class GameManager : MonoBehaviour
     void On打开淘宝(EventData response)
     {
         string key;
-        response.Parameters.TryReadDic((byte) 1, out key);
+        response.Parameters.TryReadDic(1, out key);
     }
 
     /// <summary>
@@ -321,7 +321,7 @@ public class GameManager : MonoBehaviour
     void On打开浏览器(EventData response)
     {
         string url;
-        response.Parameters.TryReadDic((byte) 1, out url);
+        response.Parameters.TryReadDic(1, out url);
         Application.OpenURL(url);
     }
 
@@ -463,13 +463,13 @@ public class GameManager : MonoBehaviour
 
 
         Debug.LogFormat("身份验证成功");
-        response.Parameters.TryReadDic((byte) 1, out IList chars);
-        response.Parameters.TryReadDic((byte) 2, out bool pay);
-        response.Parameters.TryReadDic((byte) 3, out bool trade);
-        response.Parameters.TryReadDic((byte) 4, out string packageUrl);
-        response.Parameters.TryReadDic((byte) 5, out bool isGlobalServer);
-        response.Parameters.TryReadDic((byte) 6, out int serverId);
-        response.Parameters.TryReadDic((byte) 7, out string serverName);
+        response.Parameters.TryReadDic(1, out IList chars);
+        response.Parameters.TryReadDic(2, out bool pay);
+        response.Parameters.TryReadDic(3, out bool trade);
+        response.Parameters.TryReadDic(4, out string packageUrl);
+        response.Parameters.TryReadDic(5, out bool isGlobalServer);
+        response.Parameters.TryReadDic(6, out int serverId);
+        response.Parameters.TryReadDic(7, out string serverName);
         CanPay = pay;
         CanTrade = trade;
         GlobalServer = isGlobalServer;
@@ -491,7 +491,7 @@ public class GameManager : MonoBehaviour
     {
         if (resposne.ReturnCode == 0)
         {
-            resposne.Parameters.TryReadDic((byte) 1, out Dictionary<byte, object> entityDic);
+            resposne.Parameters.TryReadDic(1, out Dictionary<byte, object> entityDic);
             var entity = new PlayerEntity();
             NetworkDataContract<PlayerEntity>.Deserialize(entityDic, entity);
             Debug.LogFormat("创建了新的角色:{0}", entity.PlayerId);
@@ -516,8 +516,8 @@ public class GameManager : MonoBehaviour
     {
         if (response.ReturnCode == ErrorCode.CrossServerLogin)
         {
-            response.Parameters.TryReadDic((byte) 1, out int serverId);
-            response.Parameters.TryReadDic((byte) 2, out string serverName);
+            response.Parameters.TryReadDic(1, out int serverId);
+            response.Parameters.TryReadDic(2, out string serverName);
             OriginalServerId = serverId;
             OriginalServerName = serverName;
             DisconnectReason = ClientDisconnectReason.进入跨服;
@@ -540,14 +540,14 @@ public class GameManager : MonoBehaviour
         }
 
 
-        response.Parameters.TryReadDic((byte) 1, out ObjectId actorId);
-        response.Parameters.TryReadDic((byte) 2, out byte charId);
-        response.Parameters.TryReadDic((byte) 3, out string playerName);
-        response.Parameters.TryReadDic((byte) 4, out int playerId);
-        response.Parameters.TryReadDic((byte) 5, out int _serverId);
-        response.Parameters.TryReadDic((byte) 6, out bool isHomeTown);
-        response.Parameters.TryReadDic((byte) 7, out bool isCreator);
-        response.Parameters.TryReadDic((byte) 8, out int playerLevel);
+        response.Parameters.TryReadDic(1, out ObjectId actorId);
+        response.Parameters.TryReadDic(2, out byte charId);
+        response.Parameters.TryReadDic(3, out string playerName);
+        response.Parameters.TryReadDic(4, out int playerId);
+        response.Parameters.TryReadDic(5, out int _serverId);
+        response.Parameters.TryReadDic(6, out bool isHomeTown);
+        response.Parameters.TryReadDic(7, out bool isCreator);
+        response.Parameters.TryReadDic(8, out int playerLevel);
 
         BaseViewModel<顶部角色信息视图>.Instance.等级 = playerLevel;
 
@@ -645,9 +645,9 @@ public class GameManager : MonoBehaviour
 
     private void OnOpenUiNode(EventData eventData)
     {
-        eventData.Parameters.TryReadDic((byte) 1, out string graphType);
-        eventData.Parameters.TryReadDic((byte) 2, out string nodeName);
-        eventData.Parameters.TryReadDic((byte) 3, out Dictionary<byte, object> dic);
+        eventData.Parameters.TryReadDic(1, out string graphType);
+        eventData.Parameters.TryReadDic(2, out string nodeName);
+        eventData.Parameters.TryReadDic(3, out Dictionary<byte, object> dic);
         Debug.LogFormat("will open graph {0},node {1}", graphType, nodeName);
         Signal.Send(graphType, nodeName);
     }
@@ -655,8 +655,8 @@ public class GameManager : MonoBehaviour
 
     private void Ui_打开视图(EventData response)
     {
-        response.Parameters.TryReadDic((byte) 1, out string graphType);
-        response.Parameters.TryReadDic((byte) 2, out string nodeName);
+        response.Parameters.TryReadDic(1, out string graphType);
+        response.Parameters.TryReadDic(2, out string nodeName);
         Signal.Send(graphType, nodeName);
     }
 }

@@ -67,17 +67,17 @@ public class 首页视图: BaseViewModel<首页视图>
     // Cleared first so the list mirrors only the latest response. A missing key 1 leaves it empty.
     活动列表.Clear();
 
-    if (GameUtils.TryReadDic(response.Parameters, (byte)1, out IList h))
+    if (GameUtils.TryReadDic(response.Parameters, 1, out IList h))
     {
         foreach (Dictionary<byte, object> 活动 in h)
         {
 
             // Keys: 0 Id (short), 1 type, 3 name, 11 minimum level, 12 maximum level.
-            GameUtils.TryReadDic(活动, (byte)0, out short Id);
-            GameUtils.TryReadDic(活动, (byte)1, out string 类型);
-            GameUtils.TryReadDic(活动, (byte)3, out string 名字);
-            GameUtils.TryReadDic(活动, (byte)11, out int 最低等级);
-            GameUtils.TryReadDic(活动, (byte)12, out int 最高等级);
+            GameUtils.TryReadDic(活动, 0, out short Id);
+            GameUtils.TryReadDic(活动, 1, out string 类型);
+            GameUtils.TryReadDic(活动, 3, out string 名字);
+            GameUtils.TryReadDic(活动, 11, out int 最低等级);
+            GameUtils.TryReadDic(活动, 12, out int 最高等级);
 
             var vm = new ItemViewModel()
             {

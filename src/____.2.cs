@@ -16,12 +16,12 @@ public class 修行视图 : BaseViewModel<修行视图>
 
     private void OnEnable()
     {
-        NetworkFactory.AddSubEventListener((SubEventCode)SubEventCode.洪荒_修行列表, On洪荒_修行列表);
+        NetworkFactory.AddSubEventListener(SubEventCode.洪荒_修行列表, On洪荒_修行列表);
     }
 
     private void OnDisable()
     {
-        NetworkFactory.RemoveSubEventListener((SubEventCode)SubEventCode.洪荒_修行列表, On洪荒_修行列表);
+        NetworkFactory.RemoveSubEventListener(SubEventCode.洪荒_修行列表, On洪荒_修行列表);
     }
 
 
@@ -157,10 +157,10 @@ public class 修行视图 : BaseViewModel<修行视图>
     /// </summary>
     private void 点击按钮(ItemViewModel vm)
     {
-        NetworkFactory.SendOperationEvent((OperationEventCode)OperationEventCode.洪荒_升级修行,vm.Id);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_升级修行,vm.Id);
     }
     public override void OnShowStart()
     {
-        NetworkFactory.SendOperationEvent((OperationEventCode)OperationEventCode.洪荒_修行列表);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_修行列表);
     }
 }

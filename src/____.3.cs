@@ -17,12 +17,12 @@ public class 商店视图 : BaseViewModel<商店视图>
     public ObservableList<ItemViewModel> ItemList { get; set; } = new ObservableList<ItemViewModel>();
     private void OnEnable()
     {
-        NetworkFactory.AddSubEventListener((SubEventCode)SubEventCode.洪荒_商店商品列表, On洪荒_商店商品列表);
+        NetworkFactory.AddSubEventListener(SubEventCode.洪荒_商店商品列表, On洪荒_商店商品列表);
     }
 
     private void OnDisable()
     {
-        NetworkFactory.RemoveSubEventListener((SubEventCode)SubEventCode.洪荒_商店商品列表, On洪荒_商店商品列表);
+        NetworkFactory.RemoveSubEventListener(SubEventCode.洪荒_商店商品列表, On洪荒_商店商品列表);
     }
 
     private void On洪荒_商店商品列表(EventData response)
@@ -52,7 +52,7 @@ public class 商店视图 : BaseViewModel<商店视图>
     protected void 点击按钮(ItemViewModel vm)
     {
         // The price is not checked on the client.
-        NetworkFactory.SendOperationEvent((OperationEventCode)OperationEventCode.洪荒_兑换商品,vm.Id);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_兑换商品,vm.Id);
     }
 
     protected override void OnStart()
@@ -102,7 +102,7 @@ public class 商店视图 : BaseViewModel<商店视图>
     {
         Debug.LogFormat("元宝商城");
         
-        NetworkFactory.SendOperationEvent((OperationEventCode)OperationEventCode.洪荒_商店商品列表);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_商店商品列表);
     }
     
   

@@ -17,12 +17,12 @@ public class 神魂视图 : BaseViewModel<神魂视图>
 
     void OnEnable()
     {
-        NetworkFactory.AddSubEventListener((SubEventCode)SubEventCode.发送玩家神魂列表, On洪荒_神魂列表);
+        NetworkFactory.AddSubEventListener(SubEventCode.发送玩家神魂列表, On洪荒_神魂列表);
     }
 
     void OnDisable()
     {
-        NetworkFactory.RemoveSubEventListener((SubEventCode)SubEventCode.发送玩家神魂列表, On洪荒_神魂列表);
+        NetworkFactory.RemoveSubEventListener(SubEventCode.发送玩家神魂列表, On洪荒_神魂列表);
     }
 
     protected override void OnStart()
@@ -35,27 +35,27 @@ public class 神魂视图 : BaseViewModel<神魂视图>
         // the list stays empty.
         ItemList.Clear();
         IList list;
-        if (GameUtils.TryReadDic(response.Parameters, (byte)1, out list))
+        if (GameUtils.TryReadDic(response.Parameters, 1, out list))
         {
             // Each entry must be a Dictionary<byte, object>. Any other type throws
             // InvalidCastException in the foreach cast.
             foreach (Dictionary<byte, object> dic in list)
             {
                 ObjectId rs_UserId;
-                GameUtils.TryReadDic(dic, (byte)0, out rs_UserId);
+                GameUtils.TryReadDic(dic, 0, out rs_UserId);
                 string s_分类;
-                GameUtils.TryReadDic(dic, (byte)2, out s_分类);
+                GameUtils.TryReadDic(dic, 2, out s_分类);
                 string s_名字;
-                GameUtils.TryReadDic(dic, (byte)3, out s_名字);
+                GameUtils.TryReadDic(dic, 3, out s_名字);
                 int i_等级;
-                GameUtils.TryReadDic(dic, (byte)4, out i_等级);
+                GameUtils.TryReadDic(dic, 4, out i_等级);
 
                 int i_拥有数量;
-                GameUtils.TryReadDic(dic, (byte)5, out i_拥有数量);
+                GameUtils.TryReadDic(dic, 5, out i_拥有数量);
                 int i_升级需要数量;
-                GameUtils.TryReadDic(dic, (byte)6, out i_升级需要数量);
+                GameUtils.TryReadDic(dic, 6, out i_升级需要数量);
                 QualityTypeCode q_品质;
-                GameUtils.TryReadDic(dic, (byte)7, out q_品质);
+                GameUtils.TryReadDic(dic, 7, out q_品质);
                 ItemViewModel vm = new ItemViewModel
                 {
                     Id = rs_UserId,
@@ -79,7 +79,7 @@ public class 神魂视图 : BaseViewModel<神魂视图>
 
     private void 点击按钮(ItemViewModel vm)
     {
-        NetworkFactory.SendOperationEvent((OperationEventCode)OperationEventCode.神魂合成, vm.Id);
+        NetworkFactory.SendOperationEvent(OperationEventCode.神魂合成, vm.Id);
     }
 
     public override void OnShowStart()
@@ -87,7 +87,7 @@ public class 神魂视图 : BaseViewModel<神魂视图>
         Debug.LogFormat($"请求神魂列表");
         // The reply arrives through the listener registered in OnEnable, which must therefore run
         // before this.
-        NetworkFactory.SendOperationEvent((OperationEventCode)OperationEventCode.获取神魂背包);
+        NetworkFactory.SendOperationEvent(OperationEventCode.获取神魂背包);
     }
 
     public class ItemViewModel : BindableObject

@@ -94,14 +94,14 @@ public class 道具视图 : BaseViewModel<道具视图>
         // Cleared before the read, so a reply without key 1 leaves the list empty instead of
         // keeping old entries.
         ItemList.Clear();
-        if (response.Parameters.TryReadDic((byte)1, out System.Collections.IList gainResults))
+        if (response.Parameters.TryReadDic(1, out System.Collections.IList gainResults))
         {
             foreach (Dictionary<byte,object> dic in gainResults)
             {
-                dic.TryReadDic((byte)0, out ObjectId id);
-                dic.TryReadDic((byte)3, out string name);
-                dic.TryReadDic((byte)5, out int cout);
-                dic.TryReadDic((byte)7, out QualityTypeCode pz);
+                dic.TryReadDic(0, out ObjectId id);
+                dic.TryReadDic(3, out string name);
+                dic.TryReadDic(5, out int cout);
+                dic.TryReadDic(7, out QualityTypeCode pz);
                 // The red color is overwritten right after by the quality color.
                 ItemViewModel vm = new ItemViewModel{Id = id, 名字 = name, 拥有数量 = cout, 品质 = pz, 颜色 = Color.red};
                 vm.颜色 = vm.品质.ToQualityColor();

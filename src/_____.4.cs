@@ -117,9 +117,9 @@ public class 确认框视图 : BaseViewModel<确认框视图>
     {
         string message;
         // Key 1 carries the message and key 2 the title. A failed read leaves the value null.
-        GameUtils.TryReadDic(dic, (byte)1, out message);
+        GameUtils.TryReadDic(dic, 1, out message);
         string title;
-        GameUtils.TryReadDic(dic, (byte)2, out title);
+        GameUtils.TryReadDic(dic, 2, out title);
         OpenConfirm(title, message, null);
     }
 

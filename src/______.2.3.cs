@@ -46,7 +46,7 @@ public class 法宝详情视图 : BaseViewModel<法宝详情视图>
 
 	private void On重置按钮()
 	{
-		NetworkFactory.SendOperationEvent((short)OperationEventCode.法宝一键重置, Id);
+		NetworkFactory.SendOperationEvent(OperationEventCode.法宝一键重置, Id);
 	}
 
 	private void On卸下按钮()
@@ -117,8 +117,8 @@ public class 法宝详情视图 : BaseViewModel<法宝详情视图>
 			{
 				// Raw keys 1 and 2 hold the attribute name and the gain amount as strings, the
 				// same layout as in skill details.
-				GameUtils.TryReadDic(dic, (byte)1, out string 提升属性);
-				GameUtils.TryReadDic(dic, (byte)2, out string 提升量);
+				GameUtils.TryReadDic(dic, 1, out string 提升属性);
+				GameUtils.TryReadDic(dic, 2, out string 提升量);
 				this.属性列表.Add(new 人物界面视图.GainItemViewModel
 				{
 					Name = 提升属性,

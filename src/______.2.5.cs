@@ -65,11 +65,11 @@ public class 道具详情视图 : BaseViewModel<道具详情视图>
     {
         // Missing keys are not checked; fields take whatever TryReadDic leaves in the out values,
         // and the popup is still shown.
-        response.Parameters.TryReadDic((byte)3, out string name);
-        response.Parameters.TryReadDic((byte)10, out string describe);
-        response.Parameters.TryReadDic((byte)5, out int cout);
-        response.Parameters.TryReadDic((byte)7, out QualityTypeCode pz);
-        response.Parameters.TryReadDic((byte)0, out ObjectId id);
+        response.Parameters.TryReadDic(3, out string name);
+        response.Parameters.TryReadDic(10, out string describe);
+        response.Parameters.TryReadDic(5, out int cout);
+        response.Parameters.TryReadDic(7, out QualityTypeCode pz);
+        response.Parameters.TryReadDic(0, out ObjectId id);
 
         this.Id = id;
         this.名字 = name;
@@ -79,12 +79,12 @@ public class 道具详情视图 : BaseViewModel<道具详情视图>
 
         // Cleared before refilling so stats from the previous item never mix with the new one.
         属性列表.Clear();
-        if (response.Parameters.TryReadDic((byte)9, out System.Collections.IList gainResults))
+        if (response.Parameters.TryReadDic(9, out System.Collections.IList gainResults))
         {
             foreach (Dictionary<byte,object> dic in gainResults)
             {
-                dic.TryReadDic((byte)1, out string fuck);
-                dic.TryReadDic((byte)2, out string fuck2);
+                dic.TryReadDic(1, out string fuck);
+                dic.TryReadDic(2, out string fuck2);
                 属性列表.Add(new 人物界面视图.GainItemViewModel{Name = fuck, GainValue = fuck2});
             }
         }

@@ -17,12 +17,12 @@ public class 副本活动视图 : BaseViewModel<副本活动视图>
 
     private void OnEnable()
     {
-        NetworkFactory.AddSubEventListener((SubEventCode)SubEventCode.洪荒_怪物列表, On洪荒_怪物列表);
+        NetworkFactory.AddSubEventListener(SubEventCode.洪荒_怪物列表, On洪荒_怪物列表);
     }
 
     private void OnDisable()
     {
-        NetworkFactory.RemoveSubEventListener((SubEventCode)SubEventCode.洪荒_怪物列表, On洪荒_怪物列表);
+        NetworkFactory.RemoveSubEventListener(SubEventCode.洪荒_怪物列表, On洪荒_怪物列表);
     }
 
 
@@ -118,7 +118,7 @@ public class 副本活动视图 : BaseViewModel<副本活动视图>
         // The battle node is loaded before the request goes out and does not wait for the server's
         // reply.
         Doozy.Runtime.Signals.Signal.Send("加载节点","战斗","");
-        NetworkFactory.SendOperationEvent((OperationEventCode)OperationEventCode.洪荒_发起战斗,vm.Id);
+        NetworkFactory.SendOperationEvent(OperationEventCode.洪荒_发起战斗,vm.Id);
     }
     /// <summary>
     /// Nothing is requested here, so the list only fills when the server sends it unasked.

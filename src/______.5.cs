@@ -46,9 +46,7 @@ public class 技能详情视图 : BaseViewModel<技能详情视图>
 
 	private void On重置按钮()
 	{
-		// The reset code is cast to short before sending, unlike the other operations here, which
-		// pass the enum directly.
-		NetworkFactory.SendOperationEvent((short) OperationEventCode.技能一键重置, Id);
+		NetworkFactory.SendOperationEvent(OperationEventCode.技能一键重置, Id);
 	}
 
 	private void On装备按钮()
@@ -122,8 +120,8 @@ public class 技能详情视图 : BaseViewModel<技能详情视图>
 		{
 			// Each entry uses raw keys: 1 holds the attribute name and 2 the gain amount, both as
 			// strings.
-			GameUtils.TryReadDic(dic, (byte)1, out string 提升属性);
-			GameUtils.TryReadDic(dic, (byte)2, out string 提升量);
+			GameUtils.TryReadDic(dic, 1, out string 提升属性);
+			GameUtils.TryReadDic(dic, 2, out string 提升量);
 			this.属性列表.Add(new 人物界面视图.GainItemViewModel
 			{
 				Name = 提升属性,

@@ -132,8 +132,8 @@ public class 装备详情视图: BaseViewModel<装备详情视图>
     {
         // The result of TryReadDic is ignored; a and b are used without a null check, so the
         // response is expected to always carry keys 1 and 2, even if empty.
-        response.Parameters.TryReadDic((byte)1, out Dictionary<byte, object> a);
-        response.Parameters.TryReadDic((byte)2, out Dictionary<byte, object> b);
+        response.Parameters.TryReadDic(1, out Dictionary<byte, object> a);
+        response.Parameters.TryReadDic(2, out Dictionary<byte, object> b);
         
         // Both flags are reset first so a slot that comes back empty stops showing stale data from
         // the previous response.
@@ -146,11 +146,11 @@ public class 装备详情视图: BaseViewModel<装备详情视图>
         {
             //装备A
             就绪A = true;
-            a.TryReadDic((byte)3, out string name);
-            a.TryReadDic((byte)14, out ItemEquipmentType equipmentType);
-            a.TryReadDic((byte)4, out int level);
-            a.TryReadDic((byte)7, out QualityTypeCode qualityTypeCode);
-            a.TryReadDic((byte)0, out ObjectId id);
+            a.TryReadDic(3, out string name);
+            a.TryReadDic(14, out ItemEquipmentType equipmentType);
+            a.TryReadDic(4, out int level);
+            a.TryReadDic(7, out QualityTypeCode qualityTypeCode);
+            a.TryReadDic(0, out ObjectId id);
             
             IdA = id;
             名字A = name;
@@ -159,14 +159,14 @@ public class 装备详情视图: BaseViewModel<装备详情视图>
             颜色A = qualityTypeCode.ToQualityColor();
             
             属性列表A.Clear();
-            if (a.TryReadDic((byte)9, out System.Collections.IList gainResults))
+            if (a.TryReadDic(9, out System.Collections.IList gainResults))
             {
                 // Each entry is cast to Dictionary<byte, object>, so an entry of another type
                 // throws InvalidCastException.
                 foreach (Dictionary<byte,object> dic in gainResults)
                 {
-                    dic.TryReadDic((byte)1, out string fuck);
-                    dic.TryReadDic((byte)2, out string fuck2);
+                    dic.TryReadDic(1, out string fuck);
+                    dic.TryReadDic(2, out string fuck2);
                     属性列表A.Add(new 人物界面视图.GainItemViewModel{Name = fuck, GainValue = fuck2});
                 }
             }
@@ -176,13 +176,13 @@ public class 装备详情视图: BaseViewModel<装备详情视图>
         {
             //装备B
             就绪B = true;
-            b.TryReadDic((byte)3, out string name);
-            b.TryReadDic((byte)14, out ItemEquipmentType equipmentType);
-            b.TryReadDic((byte)4, out int level);
-            b.TryReadDic((byte)7, out QualityTypeCode qualityTypeCode);
-            b.TryReadDic((byte)0, out ObjectId id);
+            b.TryReadDic(3, out string name);
+            b.TryReadDic(14, out ItemEquipmentType equipmentType);
+            b.TryReadDic(4, out int level);
+            b.TryReadDic(7, out QualityTypeCode qualityTypeCode);
+            b.TryReadDic(0, out ObjectId id);
             // Key 15 holds the lock state, read only for B because lock and unlock act on B.
-            b.TryReadDic((byte)15, out bool bbb);
+            b.TryReadDic(15, out bool bbb);
             
             Debug.LogFormat("equipmentTypeB="+equipmentType.ToString());
             
@@ -194,12 +194,12 @@ public class 装备详情视图: BaseViewModel<装备详情视图>
             IsLockB = bbb;
             
             属性列表B.Clear();
-            if (b.TryReadDic((byte)9, out System.Collections.IList gainResults))
+            if (b.TryReadDic(9, out System.Collections.IList gainResults))
             {
                 foreach (Dictionary<byte,object> dic in gainResults)
                 {
-                    dic.TryReadDic((byte)1, out string fuck);
-                    dic.TryReadDic((byte)2, out string fuck2);
+                    dic.TryReadDic(1, out string fuck);
+                    dic.TryReadDic(2, out string fuck2);
                     属性列表B.Add(new 人物界面视图.GainItemViewModel{Name = fuck, GainValue = fuck2});
                 }
             }

@@ -113,15 +113,15 @@ public class 阵法详情视图: BaseViewModel<阵法详情视图>
     /// </summary>
     void On详情(EventData response)
     {
-        GameUtils.TryReadDic(response.Parameters, (byte)3, out string 名字);
-        GameUtils.TryReadDic(response.Parameters, (byte)2, out string 分类);
+        GameUtils.TryReadDic(response.Parameters, 3, out string 名字);
+        GameUtils.TryReadDic(response.Parameters, 2, out string 分类);
 
-        GameUtils.TryReadDic(response.Parameters, (byte)4, out int 等级);
-        GameUtils.TryReadDic(response.Parameters, (byte)13, out bool 是否装备);
-        GameUtils.TryReadDic(response.Parameters, (byte)7, out QualityTypeCode 品质);
-        GameUtils.TryReadDic(response.Parameters, (byte)0, out ObjectId Id);
-        GameUtils.TryReadDic(response.Parameters, (byte)19, out int 消耗);
-        GameUtils.TryReadDic(response.Parameters, (byte)10, out string 说明);
+        GameUtils.TryReadDic(response.Parameters, 4, out int 等级);
+        GameUtils.TryReadDic(response.Parameters, 13, out bool 是否装备);
+        GameUtils.TryReadDic(response.Parameters, 7, out QualityTypeCode 品质);
+        GameUtils.TryReadDic(response.Parameters, 0, out ObjectId Id);
+        GameUtils.TryReadDic(response.Parameters, 19, out int 消耗);
+        GameUtils.TryReadDic(response.Parameters, 10, out string 说明);
         
         Debug.Log("阵法详情==="+说明); 
 
@@ -141,7 +141,7 @@ public class 阵法详情视图: BaseViewModel<阵法详情视图>
         属性列表.Clear();
         
         
-        if (GameUtils.TryReadDic(response.Parameters, (byte)9, out IList h))
+        if (GameUtils.TryReadDic(response.Parameters, 9, out IList h))
         {
             // foreach casts each element to Dictionary<byte, object>, so any other element type
             // throws InvalidCastException. Key 1 is the name and key 2 the value, already a
@@ -149,8 +149,8 @@ public class 阵法详情视图: BaseViewModel<阵法详情视图>
             foreach (Dictionary<byte, object> 属性 in h)
             {
 
-                GameUtils.TryReadDic(属性, (byte)1, out string 名字2);
-                GameUtils.TryReadDic(属性, (byte)2, out string 字符数值2);
+                GameUtils.TryReadDic(属性, 1, out string 名字2);
+                GameUtils.TryReadDic(属性, 2, out string 字符数值2);
 
                 属性列表.Add(new 人物界面视图.GainItemViewModel()
                 {

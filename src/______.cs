@@ -39,18 +39,18 @@ public class 人物界面视图 : BaseViewModel<人物界面视图>
     /// </summary>
     private void OnEnable()
     {
-        NetworkFactory.AddSubEventListener((SubEventCode)SubEventCode.洪荒_人物信息, 
+        NetworkFactory.AddSubEventListener(SubEventCode.洪荒_人物信息, 
             On洪荒_人物信息);
-        NetworkFactory.AddSubEventListener((SubEventCode)SubEventCode.洪荒_人物属性, 
+        NetworkFactory.AddSubEventListener(SubEventCode.洪荒_人物属性, 
             On洪荒_人物属性);
         NetworkFactory.AddSubEventListener(SubEventCode.货币_更新, On货币_更新);
     }
 
     private void OnDisable()
     {
-        NetworkFactory.RemoveSubEventListener((SubEventCode)SubEventCode.洪荒_人物信息, 
+        NetworkFactory.RemoveSubEventListener(SubEventCode.洪荒_人物信息, 
             On洪荒_人物信息);
-        NetworkFactory.RemoveSubEventListener((SubEventCode)SubEventCode.洪荒_人物属性, 
+        NetworkFactory.RemoveSubEventListener(SubEventCode.洪荒_人物属性, 
             On洪荒_人物属性);
         NetworkFactory.RemoveSubEventListener(SubEventCode.货币_更新, On货币_更新);
     }
@@ -71,7 +71,7 @@ public class 人物界面视图 : BaseViewModel<人物界面视图>
     private void 点击确认改名按钮()
     {
         // Sends the typed name as it is, with no local check; the panel stays open after sending.
-        NetworkFactory.SendOperationEvent((OperationEventCode)OperationEventCode.改名, 新名字);
+        NetworkFactory.SendOperationEvent(OperationEventCode.改名, 新名字);
     }
 
     private void 点击关闭改名按钮()

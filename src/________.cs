@@ -44,8 +44,8 @@ public class 顶部角色信息视图 : BaseViewModel<顶部角色信息视图>
     /// </summary>
     void On货币_更新(EventData response)
     {
-        GameUtils.TryReadDic<long>(response.Parameters, (byte)1, out long 银币);
-        GameUtils.TryReadDic<long>(response.Parameters, (byte)3, out long 元宝);
+        GameUtils.TryReadDic(response.Parameters, 1, out long 银币);
+        GameUtils.TryReadDic(response.Parameters, 3, out long 元宝);
         this.银币 = 银币;
         this.元宝 = 元宝;
     }
@@ -55,11 +55,11 @@ public class 顶部角色信息视图 : BaseViewModel<顶部角色信息视图>
     /// </summary>
     void On洪荒_人物信息(EventData response)
     {
-        GameUtils.TryReadDic<string>(response.Parameters, (byte)3, out string 昵称);
-        GameUtils.TryReadDic<int>(response.Parameters, (byte)5, out int 等级);
-        GameUtils.TryReadDic<long>(response.Parameters, (byte)6, out long 经验);
-        GameUtils.TryReadDic<long>(response.Parameters, (byte)7, out long 经验上限);
-        GameUtils.TryReadDic<int>(response.Parameters, (byte)2, out int playerid);
+        GameUtils.TryReadDic(response.Parameters, 3, out string 昵称);
+        GameUtils.TryReadDic(response.Parameters, 5, out int 等级);
+        GameUtils.TryReadDic(response.Parameters, 6, out long 经验);
+        GameUtils.TryReadDic(response.Parameters, 7, out long 经验上限);
+        GameUtils.TryReadDic(response.Parameters, 2, out int playerid);
         this.角色名 = 昵称;
         this.等级 = 等级;
         this.经验 = 经验;

@@ -487,11 +487,11 @@ public class GameManager : MonoBehaviour
         EnterGame();
     }
 
-    public void OnCreatePlayerResponse(OperationResponse resposne)
+    public void OnCreatePlayerResponse(OperationResponse response)
     {
-        if (resposne.ReturnCode == 0)
+        if (response.ReturnCode == 0)
         {
-            resposne.Parameters.TryReadDic(1, out Dictionary<byte, object> entityDic);
+            response.Parameters.TryReadDic(1, out Dictionary<byte, object> entityDic);
             var entity = new PlayerEntity();
             NetworkDataContract<PlayerEntity>.Deserialize(entityDic, entity);
             Debug.LogFormat("创建了新的角色:{0}", entity.PlayerId);
@@ -499,7 +499,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            Debug.LogFormat("... 创建失败 {0}", resposne.DebugMessage);
+            Debug.LogFormat("... 创建失败 {0}", response.DebugMessage);
         }
     }
 

@@ -38,9 +38,9 @@ public static class GameUtils
     {
         Dictionary<byte, object> d = new Dictionary<byte, object>();
 
-        foreach (var VARIABLE in dic)
+        foreach (var entry in dic)
         {
-            d.Add(VARIABLE.Key,VARIABLE.Value);
+            d.Add(entry.Key,entry.Value);
         }
 
         return d;

@@ -67,13 +67,13 @@ public class 首页视图: BaseViewModel<首页视图>
     // Cleared first so the list mirrors only the latest response. A missing key 1 leaves it empty.
     活动列表.Clear();
 
-    if (GameUtils.TryReadDic(response.Parameters, 1, out IList h))
+    if (GameUtils.TryReadDic(response.Parameters, 1, out IList activities))
     {
-        foreach (Dictionary<byte, object> 活动 in h)
+        foreach (Dictionary<byte, object> 活动 in activities)
         {
 
             // Keys: 0 Id (short), 1 type, 3 name, 11 minimum level, 12 maximum level.
-            GameUtils.TryReadDic(活动, 0, out short Id);
+            GameUtils.TryReadDic(活动, 0, out short id);
             GameUtils.TryReadDic(活动, 1, out string 类型);
             GameUtils.TryReadDic(活动, 3, out string 名字);
             GameUtils.TryReadDic(活动, 11, out int 最低等级);
@@ -81,7 +81,7 @@ public class 首页视图: BaseViewModel<首页视图>
 
             var vm = new ItemViewModel()
             {
-                Id = Id,
+                Id = id,
                 名字 = 名字,
                 类型 = 类型,
                 最低等级 = 最低等级,

@@ -106,19 +106,18 @@ public class 阵法视图 : BaseViewModel<阵法视图>
         已激活列表.Clear();
         未激活列表.Clear();
         
-        if (response.Parameters.TryReadDic(1, out System.Collections.IList gainResults))
+        if (response.Parameters.TryReadDic(1, out System.Collections.IList formations))
         {
-            foreach (Dictionary<byte,object> dic in gainResults)
+            foreach (Dictionary<byte,object> dic in formations)
             {
                 dic.TryReadDic(0, out ObjectId id);
                 dic.TryReadDic(3, out string name);
-                // Key 2 is read as the description but stored in 分类.
-                dic.TryReadDic(2, out string describe);
-                dic.TryReadDic(5, out int cout);
+                dic.TryReadDic(2, out string category);
+                dic.TryReadDic(5, out int count);
                 dic.TryReadDic(13, out bool enable);
-                dic.TryReadDic(7, out QualityTypeCode pz);
+                dic.TryReadDic(7, out QualityTypeCode quality);
                 dic.TryReadDic(4, out int level);
-                ItemViewModel vm = new ItemViewModel{Id = id, 名字 = name, 拥有数量 = cout, 品质 = pz, 颜色 = Color.red, 分类 = describe, 等级 = level};
+                ItemViewModel vm = new ItemViewModel{Id = id, 名字 = name, 拥有数量 = count, 品质 = quality, 颜色 = Color.red, 分类 = category, 等级 = level};
                 vm.颜色 = vm.品质.ToQualityColor();
                 vm.按钮 = new DelegateCommand(() => { 点击按钮(vm); });
                 // A missing key 13 leaves enable false, so the formation goes to the inactive

@@ -39,11 +39,11 @@ public class 修行视图 : BaseViewModel<修行视图>
         {
             foreach (Dictionary<byte,object> arr in arrList)
             {
-                GameUtils.TryReadDic(arr, 0, out ObjectId goodsId);
+                GameUtils.TryReadDic(arr, 0, out ObjectId id);
                 GameUtils.TryReadDic(arr, 3, out string name);
                 GameUtils.TryReadDic(arr, 10, out string description);
                 GameUtils.TryReadDic(arr, 4, out int level);
-                GameUtils.TryReadDic(arr, 7, out QualityTypeCode type);
+                GameUtils.TryReadDic(arr, 7, out QualityTypeCode quality);
                 GameUtils.TryReadDic(arr, 19, out int count);
 
                 // Server names are remapped for display only; Id still names the original entry.
@@ -58,15 +58,15 @@ public class 修行视图 : BaseViewModel<修行视图>
                 // The red colour set here is always replaced by the quality colour two lines down.
                 var vm = new ItemViewModel()
                 {
-                    Id = goodsId,
+                    Id = id,
                     名字 = name,
                     描述 = description,
                     等级 = level,
-                    品质 = type,
+                    品质 = quality,
                     颜色 = Color.red,
                     消耗 = count
                 };
-                vm.颜色 = GameUtils.ToQualityColor(type);
+                vm.颜色 = GameUtils.ToQualityColor(quality);
                 // The lambda captures this row's vm, so each button upgrades its own item.
                 vm.按钮 = new DelegateCommand(() => { 点击按钮(vm); });
                 ItemList.Add(vm);

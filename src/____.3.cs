@@ -38,11 +38,11 @@ public class 商店视图 : BaseViewModel<商店视图>
             GameUtils.TryReadDic(arr, 0, out int id);
             GameUtils.TryReadDic(arr, 3, out string goodsName);
             GameUtils.TryReadDic(arr, 8, out int price);
-            GameUtils.TryReadDic(arr, 7, out QualityTypeCode type);
+            GameUtils.TryReadDic(arr, 7, out QualityTypeCode quality);
             vm.Id = id;
             vm.名字 = goodsName;
             vm.价格 = price;
-            vm.颜色 =GameUtils.ToQualityColor(type);
+            vm.颜色 =GameUtils.ToQualityColor(quality);
             // Each row's command captures its own vm.
             vm.按钮 = new DelegateCommand(() => { 点击按钮(vm); });
             ItemList.Add(vm);

@@ -93,10 +93,10 @@ public class 战斗视图 : BaseViewModel<战斗视图> {
     void On洪荒_战斗准备(ExitGames.Client.Photon.EventData response) {
         
         _ = response.Parameters.TryReadDic((byte)ParameterCode.Id, out short master);
-        _ = response.Parameters.TryReadDic((byte)ParameterCode.Monster, out string mag);
+        _ = response.Parameters.TryReadDic((byte)ParameterCode.Monster, out string monsterName);
         _ = response.Parameters.TryReadDic((byte)ParameterCode.EventId, out string eventId);
         
-        _ = response.Parameters.TryReadDic((byte)ParameterCode.Level, out int mlv);
+        _ = response.Parameters.TryReadDic((byte)ParameterCode.Level, out int monsterLevel);
         _ = response.Parameters.TryReadDic((byte)ParameterCode.Result, out bool result);
         
         _ = response.Parameters.TryReadDic((byte)ParameterCode.Type, out bool type);
@@ -105,8 +105,8 @@ public class 战斗视图 : BaseViewModel<战斗视图> {
         // running" flag.
         this.挑战 = type;
         this.MasterId = master;
-        this.怪物名字 = mag;
-        this.怪物等级 = mlv;
+        this.怪物名字 = monsterName;
+        this.怪物等级 = monsterLevel;
         this.副本名字 = eventId;
         this.连续战斗中 = result;
         Debug.LogFormat("MasterIdMasterIdMasterIdMasterIdMasterId="+this.MasterId);
@@ -152,7 +152,7 @@ public class 战斗视图 : BaseViewModel<战斗视图> {
         set => this.SetProperty(ref _连续战斗中, value);
     }
 
-    private void 点击开停止战斗按钮() {
+    private void 点击停止战斗按钮() {
         NetworkFactory.SendOperationEvent(
             OperationEventCode.HonghuangAreaBattleStop, MasterId);
     }
@@ -189,7 +189,7 @@ public class 战斗视图 : BaseViewModel<战斗视图> {
 
     protected override void OnStart() {
         开始战斗按钮 = new DelegateCommand(点击开始战斗按钮);
-        停止战斗按钮 = new DelegateCommand(点击开停止战斗按钮);
+        停止战斗按钮 = new DelegateCommand(点击停止战斗按钮);
         广告按钮 = new DelegateCommand(点击广告按钮);
         签到按钮 = new DelegateCommand(点击签到按钮);
         关闭按钮 = new DelegateCommand(On关闭按钮);

@@ -41,13 +41,13 @@ public class 排行视图 : BaseViewModel<排行视图>
 			// Every element must be a Dictionary<byte, object>, or the foreach cast throws.
 			foreach (Dictionary<byte, object> dic in list)
 			{
-				TowerFloorRankItem chatmsg = new TowerFloorRankItem();
-				NetworkDataContract<TowerFloorRankItem>.Deserialize(dic, chatmsg);
+				TowerFloorRankItem rankItem = new TowerFloorRankItem();
+				NetworkDataContract<TowerFloorRankItem>.Deserialize(dic, rankItem);
 				var item = new ItemViewModel
 				{
-					名次 = chatmsg.Rank,
-					层数= chatmsg.Floor,
-					名字= chatmsg.PlayerName
+					名次 = rankItem.Rank,
+					层数= rankItem.Floor,
+					名字= rankItem.PlayerName
 				};
 				
 				this.ItemList.Add(item);

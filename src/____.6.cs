@@ -41,8 +41,8 @@ public class 神魂视图 : BaseViewModel<神魂视图>
             // InvalidCastException in the foreach cast.
             foreach (Dictionary<byte, object> dic in list)
             {
-                ObjectId rs_UserId;
-                GameUtils.TryReadDic(dic, 0, out rs_UserId);
+                ObjectId id;
+                GameUtils.TryReadDic(dic, 0, out id);
                 string s_分类;
                 GameUtils.TryReadDic(dic, 2, out s_分类);
                 string s_名字;
@@ -58,7 +58,7 @@ public class 神魂视图 : BaseViewModel<神魂视图>
                 GameUtils.TryReadDic(dic, 7, out q_品质);
                 ItemViewModel vm = new ItemViewModel
                 {
-                    Id = rs_UserId,
+                    Id = id,
                     分类 = s_分类,
                     名字 = s_名字,
                     等级 = i_等级,

@@ -94,16 +94,16 @@ public class 道具视图 : BaseViewModel<道具视图>
         // Cleared before the read, so a reply without key 1 leaves the list empty instead of
         // keeping old entries.
         ItemList.Clear();
-        if (response.Parameters.TryReadDic(1, out System.Collections.IList gainResults))
+        if (response.Parameters.TryReadDic(1, out System.Collections.IList items))
         {
-            foreach (Dictionary<byte,object> dic in gainResults)
+            foreach (Dictionary<byte,object> dic in items)
             {
                 dic.TryReadDic(0, out ObjectId id);
                 dic.TryReadDic(3, out string name);
-                dic.TryReadDic(5, out int cout);
-                dic.TryReadDic(7, out QualityTypeCode pz);
+                dic.TryReadDic(5, out int count);
+                dic.TryReadDic(7, out QualityTypeCode quality);
                 // The red color is overwritten right after by the quality color.
-                ItemViewModel vm = new ItemViewModel{Id = id, 名字 = name, 拥有数量 = cout, 品质 = pz, 颜色 = Color.red};
+                ItemViewModel vm = new ItemViewModel{Id = id, 名字 = name, 拥有数量 = count, 品质 = quality, 颜色 = Color.red};
                 vm.颜色 = vm.品质.ToQualityColor();
                 // The lambda captures this loop's vm, so each button sends its own item's id.
                 vm.按钮 = new DelegateCommand(() => { 点击按钮(vm); });

@@ -24,10 +24,10 @@ public class 提示框视图 : BaseViewModel<提示框视图>
 	}
 
 	void OnOpenAlertPanelEvent(EventData response) {
-		ParameterDictionary objectList = response.Parameters;
-		GameUtils.TryReadDic(objectList, (byte)ParameterCode.MESSAGE, out string message);
-		GameUtils.TryReadDic(objectList, (byte)ParameterCode.TitleType, out string title);
-		GameUtils.TryReadDic(objectList, (byte)ParameterCode.ShowQQ, out bool showQQ);
+		ParameterDictionary parameters = response.Parameters;
+		GameUtils.TryReadDic(parameters, (byte)ParameterCode.MESSAGE, out string message);
+		GameUtils.TryReadDic(parameters, (byte)ParameterCode.TitleType, out string title);
+		GameUtils.TryReadDic(parameters, (byte)ParameterCode.ShowQQ, out bool showQQ);
 		ShowQQ = showQQ;
 		// Title is cleared before the message is set and written again after it. A title equal to
 		// the previous one still raises a change after the message is updated.

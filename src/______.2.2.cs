@@ -72,7 +72,7 @@ public class 广告界面视图 : BaseViewModel<广告界面视图> {
         // below throw.
         _ = response.Parameters.TryReadDic((byte)ParameterCode.ArrayList, out IList resultList);
         
-        _ = response.Parameters.TryReadDic((byte)ParameterCode.Time, out System.DateTime times);
+        _ = response.Parameters.TryReadDic((byte)ParameterCode.Time, out System.DateTime endTime);
         _ = response.Parameters.TryReadDic((byte)ParameterCode.Result,
             out bool result);
         Debug.LogFormat("--- On广告特权信息=" + resultList.Count);
@@ -100,7 +100,7 @@ public class 广告界面视图 : BaseViewModel<广告界面视图> {
         if (result) {
             // Example: a time of 2:05:09 pm gives "...14:05:09"; the colons are escaped so the
             // format string keeps them as literal characters.
-            this.免广告特权说明 = "免广告截止日期:\n" + times.ToString("yyyy年MM月dd日HH\\:mm\\:ss");
+            this.免广告特权说明 = "免广告截止日期:\n" + endTime.ToString("yyyy年MM月dd日HH\\:mm\\:ss");
         }
         else {
             this.免广告特权说明 = "未获得免广告特权(月卡)";

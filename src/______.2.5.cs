@@ -66,16 +66,16 @@ public class 道具详情视图 : BaseViewModel<道具详情视图>
         // Missing keys are not checked; fields take whatever TryReadDic leaves in the out values,
         // and the popup is still shown.
         response.Parameters.TryReadDic(3, out string name);
-        response.Parameters.TryReadDic(10, out string describe);
-        response.Parameters.TryReadDic(5, out int cout);
-        response.Parameters.TryReadDic(7, out QualityTypeCode pz);
+        response.Parameters.TryReadDic(10, out string description);
+        response.Parameters.TryReadDic(5, out int count);
+        response.Parameters.TryReadDic(7, out QualityTypeCode quality);
         response.Parameters.TryReadDic(0, out ObjectId id);
 
         this.Id = id;
         this.名字 = name;
-        this.描述 = describe;
-        this.拥有数量 = cout;
-        this.颜色 = pz.ToQualityColor();
+        this.描述 = description;
+        this.拥有数量 = count;
+        this.颜色 = quality.ToQualityColor();
 
         // Cleared before refilling so stats from the previous item never mix with the new one.
         属性列表.Clear();
@@ -83,9 +83,9 @@ public class 道具详情视图 : BaseViewModel<道具详情视图>
         {
             foreach (Dictionary<byte,object> dic in gainResults)
             {
-                dic.TryReadDic(1, out string fuck);
-                dic.TryReadDic(2, out string fuck2);
-                属性列表.Add(new 人物界面视图.GainItemViewModel{Name = fuck, GainValue = fuck2});
+                dic.TryReadDic(1, out string 提升属性);
+                dic.TryReadDic(2, out string 提升量);
+                属性列表.Add(new 人物界面视图.GainItemViewModel{Name = 提升属性, GainValue = 提升量});
             }
         }
         

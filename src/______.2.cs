@@ -59,24 +59,24 @@ public class 冒泡消息视图 : BaseViewModel<冒泡消息视图>
     {
         Debug.LogFormat("show message a1");
         str = args.Length == 0 ? str : string.Format(str, args);
-        var vm2 = new MessageViewModel(str);
+        var vm = new MessageViewModel(str);
         // The message is added before the view lookup, so it stays in the list even when the view
         // is missing.
-        Instance.ItemViewModel.Add(vm2);
+        Instance.ItemViewModel.Add(vm);
 
         // Looks up the view by category and name; renaming either in the UI database breaks this
         // lookup.
-        var msg = UIContainerComponent<UIView>.database.FirstOrDefault(p =>
+        var view = UIContainerComponent<UIView>.database.FirstOrDefault(p =>
                        p.Id.Category == "功能页面" && p.Id.Name == "冒泡消息");
         
-        if (msg == null)
+        if (view == null)
         {
             Debug.LogErrorFormat("冒泡消息页面丢失:{0}",str);
             return;
         }
         
         Debug.LogFormat("show message a2");
-        msg.InstantShow();
+        view.InstantShow();
         
     }
     private void OnSignal(Doozy.Runtime.Signals.Signal signal)

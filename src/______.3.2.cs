@@ -132,13 +132,13 @@ public class 种族详情视图 : BaseViewModel<种族详情视图>
 
         // The rows are cleared before each refill so they do not pile up across events.
         属性列表.Clear();
-        if (GameUtils.TryReadDic(response.Parameters, ParameterKey.ListAttributeList, out IList ps))
+        if (GameUtils.TryReadDic(response.Parameters, ParameterKey.ListAttributeList, out IList attributes))
         {
-            foreach (Dictionary<byte, object> p in ps)
+            foreach (Dictionary<byte, object> attribute in attributes)
             {
-                GameUtils.TryReadDic(p, ParameterKey.ListAttributeName, out string Name);
-                GameUtils.TryReadDic(p, ParameterKey.ListAttributeValue, out string GainValue);
-                属性列表.Add(new GainItemViewModel { Name = Name, GainValue = GainValue });
+                GameUtils.TryReadDic(attribute, ParameterKey.ListAttributeName, out string name);
+                GameUtils.TryReadDic(attribute, ParameterKey.ListAttributeValue, out string gainValue);
+                属性列表.Add(new GainItemViewModel { Name = name, GainValue = gainValue });
             }
         }
         // Show is called on every detail event, including refreshes after an upgrade.

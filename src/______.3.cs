@@ -42,13 +42,13 @@ public class 副本活动视图 : BaseViewModel<副本活动视图>
                 // The id must be a short to match Id and the start-battle request.
                 GameUtils.TryReadDic(arr, 0, out short id);
                 GameUtils.TryReadDic(arr, 3, out string name);
-                GameUtils.TryReadDic(arr, 1, out string field);
+                GameUtils.TryReadDic(arr, 1, out string category);
                 GameUtils.TryReadDic(arr, 4, out int level);
                 
                 var vm = new ItemViewModel()
                 {
                     Id = id,
-                    分类 = field,
+                    分类 = category,
                     名字 = name,
                     等级 = level,
                 };

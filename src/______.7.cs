@@ -105,15 +105,15 @@ public class 神魂详情视图 : BaseViewModel<神魂详情视图>
         // The list is cleared before refilling so a second detail event does not add to the rows
         // of the first.
         属性列表.Clear();
-        if (GameUtils.TryReadDic(response.Parameters, ParameterKey.ListAttributeList, out IList ps))
+        if (GameUtils.TryReadDic(response.Parameters, ParameterKey.ListAttributeList, out IList attributes))
         {
             // Each list element must be a Dictionary<byte, object>; any other element type throws
             // in the foreach cast.
-            foreach (Dictionary<byte, object> p in ps)
+            foreach (Dictionary<byte, object> attribute in attributes)
             {
-                GameUtils.TryReadDic(p, ParameterKey.ListAttributeName, out string Name);
-                GameUtils.TryReadDic(p, ParameterKey.ListAttributeValue, out string GainValue);
-                属性列表.Add(new GainItemViewModel { Name = Name, GainValue = GainValue });
+                GameUtils.TryReadDic(attribute, ParameterKey.ListAttributeName, out string name);
+                GameUtils.TryReadDic(attribute, ParameterKey.ListAttributeValue, out string gainValue);
+                属性列表.Add(new GainItemViewModel { Name = name, GainValue = gainValue });
             }
         }
         // The view is shown only after all bound values are set, so the panel opens already

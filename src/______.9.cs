@@ -119,7 +119,7 @@ public class 阵法详情视图: BaseViewModel<阵法详情视图>
         GameUtils.TryReadDic(response.Parameters, 4, out int 等级);
         GameUtils.TryReadDic(response.Parameters, 13, out bool 是否装备);
         GameUtils.TryReadDic(response.Parameters, 7, out QualityTypeCode 品质);
-        GameUtils.TryReadDic(response.Parameters, 0, out ObjectId Id);
+        GameUtils.TryReadDic(response.Parameters, 0, out ObjectId id);
         GameUtils.TryReadDic(response.Parameters, 19, out int 消耗);
         GameUtils.TryReadDic(response.Parameters, 10, out string 说明);
         
@@ -129,7 +129,7 @@ public class 阵法详情视图: BaseViewModel<阵法详情视图>
         this.介绍 = 说明;
         // Id is replaced on every response. Equip, unequip and upgrade always send the Id of the
         // last detail received.
-        this.Id = Id;
+        this.Id = id;
         this.名字 = 名字;
         this.分类 = 分类;
         this.等级 = 等级;
@@ -141,21 +141,21 @@ public class 阵法详情视图: BaseViewModel<阵法详情视图>
         属性列表.Clear();
         
         
-        if (GameUtils.TryReadDic(response.Parameters, 9, out IList h))
+        if (GameUtils.TryReadDic(response.Parameters, 9, out IList attributes))
         {
             // foreach casts each element to Dictionary<byte, object>, so any other element type
             // throws InvalidCastException. Key 1 is the name and key 2 the value, already a
             // string.
-            foreach (Dictionary<byte, object> 属性 in h)
+            foreach (Dictionary<byte, object> 属性 in attributes)
             {
 
-                GameUtils.TryReadDic(属性, 1, out string 名字2);
-                GameUtils.TryReadDic(属性, 2, out string 字符数值2);
+                GameUtils.TryReadDic(属性, 1, out string 提升属性);
+                GameUtils.TryReadDic(属性, 2, out string 提升量);
 
                 属性列表.Add(new 人物界面视图.GainItemViewModel()
                 {
-                    Name = 名字2,
-                    GainValue = 字符数值2,
+                    Name = 提升属性,
+                    GainValue = 提升量,
                 });
             }
         }

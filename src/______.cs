@@ -10,11 +10,11 @@ using UnityEngine;
 /// </summary>
 public class 人物界面视图 : BaseViewModel<人物界面视图>
 {
-    ObservableList<GainItemViewModel> _DynamicProperty = new ObservableList<GainItemViewModel>();
+    ObservableList<GainItemViewModel> _人物属性列表 = new ObservableList<GainItemViewModel>();
     public ObservableList<GainItemViewModel> 人物属性列表
     {
-        get => _DynamicProperty;
-        set => _DynamicProperty = value;
+        get => _人物属性列表;
+        set => _人物属性列表 = value;
     }
 
     private ICommand _改名按钮;

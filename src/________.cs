@@ -59,12 +59,12 @@ public class 顶部角色信息视图 : BaseViewModel<顶部角色信息视图>
         GameUtils.TryReadDic(response.Parameters, 5, out int 等级);
         GameUtils.TryReadDic(response.Parameters, 6, out long 经验);
         GameUtils.TryReadDic(response.Parameters, 7, out long 经验上限);
-        GameUtils.TryReadDic(response.Parameters, 2, out int playerid);
+        GameUtils.TryReadDic(response.Parameters, 2, out int playerId);
         this.角色名 = 昵称;
         this.等级 = 等级;
         this.经验 = 经验;
         this.经验上限 = 经验上限;
-        this.PlayerId = playerid;
+        this.PlayerId = playerId;
         // Every info response resets the rename input to the current name and closes the rename
         // panel.
         this.新名字 = 昵称;

@@ -146,11 +146,11 @@ public class 装备详情视图: BaseViewModel<装备详情视图>
         {
             //装备A
             就绪A = true;
-            a.TryReadDic(3, out string name);
-            a.TryReadDic(14, out ItemEquipmentType equipmentType);
-            a.TryReadDic(4, out int level);
-            a.TryReadDic(7, out QualityTypeCode qualityTypeCode);
-            a.TryReadDic(0, out ObjectId id);
+            a.TryReadDic((byte)DicReadCode_Hongang.Name, out string name);
+            a.TryReadDic((byte)DicReadCode_Hongang.Equipment_Type, out ItemEquipmentType equipmentType);
+            a.TryReadDic((byte)DicReadCode_Hongang.Level, out int level);
+            a.TryReadDic((byte)DicReadCode_Hongang.Quality, out QualityTypeCode qualityTypeCode);
+            a.TryReadDic((byte)DicReadCode_Hongang.ObjectId, out ObjectId id);
             
             IdA = id;
             名字A = name;
@@ -165,9 +165,9 @@ public class 装备详情视图: BaseViewModel<装备详情视图>
                 // throws InvalidCastException.
                 foreach (Dictionary<byte,object> dic in gainResults)
                 {
-                    dic.TryReadDic(1, out string fuck);
-                    dic.TryReadDic(2, out string fuck2);
-                    属性列表A.Add(new 人物界面视图.GainItemViewModel{Name = fuck, GainValue = fuck2});
+                    dic.TryReadDic(1, out string 提升属性);
+                    dic.TryReadDic(2, out string 提升量);
+                    属性列表A.Add(new 人物界面视图.GainItemViewModel{Name = 提升属性, GainValue = 提升量});
                 }
             }
         }
@@ -176,13 +176,13 @@ public class 装备详情视图: BaseViewModel<装备详情视图>
         {
             //装备B
             就绪B = true;
-            b.TryReadDic(3, out string name);
-            b.TryReadDic(14, out ItemEquipmentType equipmentType);
-            b.TryReadDic(4, out int level);
-            b.TryReadDic(7, out QualityTypeCode qualityTypeCode);
-            b.TryReadDic(0, out ObjectId id);
+            b.TryReadDic((byte)DicReadCode_Hongang.Name, out string name);
+            b.TryReadDic((byte)DicReadCode_Hongang.Equipment_Type, out ItemEquipmentType equipmentType);
+            b.TryReadDic((byte)DicReadCode_Hongang.Level, out int level);
+            b.TryReadDic((byte)DicReadCode_Hongang.Quality, out QualityTypeCode qualityTypeCode);
+            b.TryReadDic((byte)DicReadCode_Hongang.ObjectId, out ObjectId id);
             // Key 15 holds the lock state, read only for B because lock and unlock act on B.
-            b.TryReadDic(15, out bool bbb);
+            b.TryReadDic((byte)DicReadCode_Hongang.IsLock, out bool isLock);
             
             Debug.LogFormat("equipmentTypeB="+equipmentType.ToString());
             
@@ -191,16 +191,16 @@ public class 装备详情视图: BaseViewModel<装备详情视图>
             分类B = equipmentType;
             等级B = level;
             颜色B = qualityTypeCode.ToQualityColor();
-            IsLockB = bbb;
+            IsLockB = isLock;
             
             属性列表B.Clear();
             if (b.TryReadDic(9, out System.Collections.IList gainResults))
             {
                 foreach (Dictionary<byte,object> dic in gainResults)
                 {
-                    dic.TryReadDic(1, out string fuck);
-                    dic.TryReadDic(2, out string fuck2);
-                    属性列表B.Add(new 人物界面视图.GainItemViewModel{Name = fuck, GainValue = fuck2});
+                    dic.TryReadDic(1, out string 提升属性);
+                    dic.TryReadDic(2, out string 提升量);
+                    属性列表B.Add(new 人物界面视图.GainItemViewModel{Name = 提升属性, GainValue = 提升量});
                 }
             }
         }

@@ -288,8 +288,8 @@ namespace Hope.Common.Code
     }
 
     /// <summary>
-    /// Keys of the equipment dictionaries. The item fields use the keys the equipment detail screen reads
-    /// raw (0 id, 3 name, 4 level, 7 quality, 14 part, 15 lock); Items, Page and TotalPage follow them.
+    /// Keys of the equipment dictionaries: the item fields (0 id, 3 name, 4 level, 7 quality, 14 part,
+    /// 15 lock), then Items, Page and TotalPage.
     /// </summary>
     public enum DicReadCode_Hongang : byte
     {

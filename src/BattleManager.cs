@@ -328,9 +328,7 @@ public class BattleManager : MonoBehaviour
         {
             colorName = "#" + ColorUtility.ToHtmlStringRGBA(蓝方名字颜色);
         }
-        string str = "<color=" + colorName + ">" + owner.Name + "</color>使用普通攻击";
-
-        AppendMessage(str);
+        AppendMessage("<color=" + colorName + ">" + owner.Name + "</color>使用普通攻击");
     }
 
     private void 解析被攻击行为(Dictionary<byte, object> dic)

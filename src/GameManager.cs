@@ -306,8 +306,7 @@ public class GameManager : MonoBehaviour
     {
         using (jo = new AndroidJavaObject("com.dalravan.game.qqgroup.QQGroupActivity"))
         {
-            bool flag = jo.Call<bool>("joinQQGroup", key);
-            if (!flag)
+            if (!jo.Call<bool>("joinQQGroup", key))
             {
                 小提示视图.ShowMessage("未安装手机QQ或者版本不支持\n可以手动加入QQ群:<color=red>123456789</color>");
             }

@@ -557,11 +557,9 @@ public class 游戏登录视图 : BaseViewModel<游戏登录视图>
     /// <returns></returns>
     private string GetServerUrl()
     {
-        var url = "";
         if (testMode)
         {
-            url = "app1.gameserver.example:25066";
-            return url;
+            return "app1.gameserver.example:25066";
         }
 
         var serverAddress = "app1.gameserver.example";
@@ -572,9 +570,7 @@ public class 游戏登录视图 : BaseViewModel<游戏登录视图>
         }
 
         var serverId = PlayerPrefs.GetString("server_id");
-        url = string.IsNullOrEmpty(serverId) ? "" : serverAddress + ":" + serverId;
-
-        return url;
+        return string.IsNullOrEmpty(serverId) ? "" : serverAddress + ":" + serverId;
     }
 
     private void OnEnable()

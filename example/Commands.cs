@@ -21,10 +21,10 @@ public static class Commands
         {
             case "pause": Host.SendApplicationPause(true); return "";
             case "resume": Host.SendApplicationPause(false); return "";
-            case "show" when words.Length == 2: View(scene, words[1]); scene.Views[words[1]].Show(); return "";
+            case "show" when words.Length == 2: ViewModel(scene, words[1]); scene.Views[words[1]].Show(); return "";
             case "tap" when words.Length == 2: scene.Tap(words[1]); return "";
         }
-        object target = View(scene, words[0]);
+        object target = ViewModel(scene, words[0]);
         if (words.Length == 1) return Print(target);
         if (words.Length == 2 && words[1].Contains('='))
         {
@@ -51,7 +51,7 @@ public static class Commands
         return "";
     }
 
-    private static MonoBehaviour View(GameScene scene, string name)
+    private static MonoBehaviour ViewModel(GameScene scene, string name)
     {
         if (!scene.ViewModels.TryGetValue(name, out var viewModel)) throw new ArgumentException("没有这个界面: " + name);
         return viewModel;
@@ -81,7 +81,7 @@ public static class Commands
             }
             else
             {
-                text.AppendLine($"{property.Name}: {Show(value)}");
+                text.AppendLine($"{property.Name}: {Format(value)}");
             }
         }
         return text.ToString();
@@ -94,8 +94,8 @@ public static class Commands
 
     private static string Row(object row)
     {
-        var fields = row.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => $"{f.Name}={Show(f.GetValue(row))}");
-        var properties = Bound(row.GetType()).Select(p => $"{p.Name}={Show(p.GetValue(row))}");
+        var fields = row.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => $"{f.Name}={Format(f.GetValue(row))}");
+        var properties = Bound(row.GetType()).Select(p => $"{p.Name}={Format(p.GetValue(row))}");
         return string.Join(" ", fields.Concat(properties));
     }
 
@@ -107,7 +107,7 @@ public static class Commands
                         && p.DeclaringType != typeof(Behaviour));
     }
 
-    private static string Show(object value)
+    private static string Format(object value)
     {
         switch (value)
         {

@@ -67,7 +67,7 @@ public class GameScene
 
         scene.AddButton<读取配置>("读取配置").Id = 1;
         var badge = new GameObject("新活动");
-        var redDot = scene.AddButton<红点控制器>("红点控制器", b => b.RedItem = badge);
+        scene.AddButton<红点控制器>("红点控制器", b => b.RedItem = badge);
         var loader = scene.AddButton<GraphNodeLoader>("GraphNodeLoader");
         loader.分类 = "加载节点";
         loader.名字 = "首页";

@@ -83,7 +83,7 @@ namespace ExitGames.Client.Photon
         public bool Connect(string serverAddress, string applicationName)
         {
             int colon = serverAddress == null ? -1 : serverAddress.LastIndexOf(':');
-            if (colon <= 0 || !int.TryParse(serverAddress.Substring(colon + 1), out int port) || port <= 0 || port > 65535) return false;
+            if (colon <= 0 || !int.TryParse(serverAddress.Substring(colon + 1), out int port) || port <= 0 || port > System.Net.IPEndPoint.MaxPort) return false;
             string host = serverAddress.Substring(0, colon);
             var l = new Link { Client = new TcpClient { NoDelay = true } };
             lock (sync)

@@ -35,16 +35,16 @@ public class 修行视图 : BaseViewModel<修行视图>
 
         ItemList.Clear();
         // The list is cleared before parsing, so a reply without key 1 empties it.
-        if (GameUtils.TryReadDic(response.Parameters, 1, out IList arrList))
+        if (GameUtils.TryReadDic(response.Parameters, 1, out IList list))
         {
-            foreach (Dictionary<byte,object> arr in arrList)
+            foreach (Dictionary<byte,object> dic in list)
             {
-                GameUtils.TryReadDic(arr, 0, out ObjectId id);
-                GameUtils.TryReadDic(arr, 3, out string name);
-                GameUtils.TryReadDic(arr, 10, out string description);
-                GameUtils.TryReadDic(arr, 4, out int level);
-                GameUtils.TryReadDic(arr, 7, out QualityTypeCode quality);
-                GameUtils.TryReadDic(arr, 19, out int count);
+                GameUtils.TryReadDic(dic, 0, out ObjectId id);
+                GameUtils.TryReadDic(dic, 3, out string name);
+                GameUtils.TryReadDic(dic, 10, out string description);
+                GameUtils.TryReadDic(dic, 4, out int level);
+                GameUtils.TryReadDic(dic, 7, out QualityTypeCode quality);
+                GameUtils.TryReadDic(dic, 19, out int count);
 
                 // Server names are remapped for display only; Id still names the original entry.
                 if (name == "法防")

@@ -27,18 +27,18 @@ public class 商店视图 : BaseViewModel<商店视图>
 
     private void On洪荒_商店商品列表(EventData response)
     {
-        // The result of TryReadDic is ignored here; if key 1 is missing, arrList is null and the
+        // The result of TryReadDic is ignored here; if key 1 is missing, list is null and the
         // foreach throws.
-        GameUtils.TryReadDic(response.Parameters, 1, out IList arrList);
+        GameUtils.TryReadDic(response.Parameters, 1, out IList list);
         ItemList.Clear();
-        foreach (Dictionary<byte,object> arr in arrList)
+        foreach (Dictionary<byte,object> dic in list)
         {
             var vm = new ItemViewModel();
             // Key 0 is read as int here, unlike the ObjectId and short ids in the other lists.
-            GameUtils.TryReadDic(arr, 0, out int id);
-            GameUtils.TryReadDic(arr, 3, out string goodsName);
-            GameUtils.TryReadDic(arr, 8, out int price);
-            GameUtils.TryReadDic(arr, 7, out QualityTypeCode quality);
+            GameUtils.TryReadDic(dic, 0, out int id);
+            GameUtils.TryReadDic(dic, 3, out string goodsName);
+            GameUtils.TryReadDic(dic, 8, out int price);
+            GameUtils.TryReadDic(dic, 7, out QualityTypeCode quality);
             vm.Id = id;
             vm.名字 = goodsName;
             vm.价格 = price;

@@ -35,15 +35,15 @@ public class 副本活动视图 : BaseViewModel<副本活动视图>
     {
         ItemList.Clear();
         // An absent key 1 leaves the list empty after Clear.
-        if (GameUtils.TryReadDic(response.Parameters, 1, out IList arrList))
+        if (GameUtils.TryReadDic(response.Parameters, 1, out IList list))
         {
-            foreach (Dictionary<byte,object> arr in arrList)
+            foreach (Dictionary<byte,object> dic in list)
             {
                 // The id must be a short to match Id and the start-battle request.
-                GameUtils.TryReadDic(arr, 0, out short id);
-                GameUtils.TryReadDic(arr, 3, out string name);
-                GameUtils.TryReadDic(arr, 1, out string category);
-                GameUtils.TryReadDic(arr, 4, out int level);
+                GameUtils.TryReadDic(dic, 0, out short id);
+                GameUtils.TryReadDic(dic, 3, out string name);
+                GameUtils.TryReadDic(dic, 1, out string category);
+                GameUtils.TryReadDic(dic, 4, out int level);
                 
                 var vm = new ItemViewModel()
                 {

@@ -130,14 +130,14 @@ public class 人物界面视图 : BaseViewModel<人物界面视图>
     {
         // Clears first, so a reply without key 1 leaves the stat list empty.
         人物属性列表.Clear();
-        if (GameUtils.TryReadDic(response.Parameters, 1, out IList arrList))
+        if (GameUtils.TryReadDic(response.Parameters, 1, out IList list))
         {
             // Each entry must be a byte-keyed dictionary or the cast throws.
-            foreach (Dictionary<byte, object> arr in arrList)
+            foreach (Dictionary<byte, object> dic in list)
             {
-                GameUtils.TryReadDic(arr, 1, out string name);
+                GameUtils.TryReadDic(dic, 1, out string name);
                 // The value is kept as a display string, not parsed.
-                GameUtils.TryReadDic(arr, 2, out string value);
+                GameUtils.TryReadDic(dic, 2, out string value);
                 人物属性列表.Add(new GainItemViewModel()
                 {
                     Name = name,
